@@ -1,0 +1,14 @@
+using System.Runtime.Remoting.Contexts;
+using Rhino.Runtime.Code.Serialization;
+
+namespace Rhino.Runtime.Code.Display
+{
+    public enum Appearance
+    {
+        [EnumValueName("light")]
+        Light = 0,
+
+        [EnumValueName("dark")]
+        Dark = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace Rhino.Runtime.Code.Editing
+{
+    public delegate void ValidatedContextHandler(IValidatedContext context);
+
+    public interface IValidatedContext
+    {
+        Result Result { get; }
+        event ValidatedContextHandler Edited;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Rhino.Runtime.Code.Execution
+{
+  public sealed class ContextParams : ParamValueSet
+  {
+    public ContextParams(ConvertDirection direction) : base(direction)
+    {
+    }
+  }
+}

@@ -1,0 +1,8 @@
+namespace Rhino.Runtime.Code.Execution;
+
+public abstract class ContextProgressReporter : ProgressReporter
+{
+  protected ContextProgressReporter(bool verbose = false) : base(verbose)
+  {
+  }
+}

@@ -1,0 +1,8 @@
+namespace Rhino.Runtime.Code.Execution
+{
+    public enum TracerState
+    {
+        Attached = 0,
+        Detached = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace Rhino.Runtime.Code.Languages
+{
+    public interface ILanguageWaitState
+    {
+        bool Wait();
+        void Clear();
+    }
+}

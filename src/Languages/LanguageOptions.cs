@@ -1,0 +1,4 @@
+namespace Rhino.Runtime.Code.Languages
+{
+  public abstract class LanguageOptions { }
+}

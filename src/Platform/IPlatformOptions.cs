@@ -1,0 +1,7 @@
+namespace Rhino.Runtime.Code.Platform
+{
+    public interface IPlatformOptions
+    {
+        bool CanAccessInternet { get; }
+    }
+}

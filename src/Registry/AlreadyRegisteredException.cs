@@ -1,0 +1,10 @@
+namespace Rhino.Runtime.Code.Registry
+{
+  public class AlreadyRegisteredException : RegistryException
+  {
+    public AlreadyRegisteredException(string message)
+      : base(message)
+    {
+    }
+  }
+}

@@ -1,0 +1,3 @@
+namespace Rhino.Runtime.Code.Serialization
+{
+}

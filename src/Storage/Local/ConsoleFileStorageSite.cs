@@ -1,0 +1,14 @@
+using Rhino.Runtime.Code.Languages;
+
+namespace Rhino.Runtime.Code.Storage.Local
+{
+    public sealed class ConsoleFileStorageSite : FileStorageSite
+    {
+        public override bool CanOpen<TParent>()
+        {
+            return false;
+        }
+
+        public override StorageSiteIdentity Id { get; } = new StorageSiteIdentity("Local Drive", "teltera.console.file");
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Rhino.Runtime.Code.Values;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Registry;
+using Rhino.Runtime.Code.Serialization;
+using Rhino.Runtime.Code.Storage.Local;
+using Rhino.Runtime.Code.Text;
+using System.Collections;
+using Rhino.Runtime.Code.Diagnostics;
+using Rhino.Runtime.Code.Operations;
+using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Dependencies;
+using Rhino.Runtime.Code.Compilation;
+using Rhino.Runtime.Code.Header;
+using Rhino.Runtime.Code.Storage.Packages;
+using Rhino.Runtime.Code.Storage.Web;
+using Rhino.Runtime.Code.Storage.Remote;
+using Rhino.Runtime.Code.Storage.Standard;
+
+namespace Rhino.Runtime.Code.Storage.Local
+{
+  public class StorageSiteMutableDirectoryLibrary : StorageSiteMutableDirectoryLibrary<LibraryShelf<LibraryPath, StorageEntry>, LibraryPath, StorageEntry>
+  {
+    public StorageSiteMutableDirectoryLibrary(Uri directoryUri) : base(directoryUri, LanguageSpec.Any, timeout: 3) { }
+    public StorageSiteMutableDirectoryLibrary(Uri directoryUri, LanguageSpec languageSpec) : base(directoryUri, languageSpec, timeout: 3) { }
+
+    protected override LibraryPath CreatePath(Uri uri) => new LibraryPath(uri);
+    protected override StorageEntry CreateEntry(Uri path) => new StorageEntry(path);
+    protected override LibraryShelf<LibraryPath, StorageEntry> CreateShelf(LibraryPath path, IEnumerable<LibraryPath> paths, IEnumerable<StorageEntry> codes)
+      => new LibraryShelf<LibraryPath, StorageEntry>(path, paths, codes);
+  }
+
+  public abstract class StorageSiteMutableDirectoryLibrary<TShelf,TPath,TCode> : StorageSiteDirectoryLibrary<TShelf, TPath, TCode>, IStorageSiteMutableLibrary 
+    where TShelf : LibraryShelf<TPath, TCode>
+    where TPath : class, ILibraryPath
+    where TCode : Template
+  {
+    readonly int _timeout;
+
+    [DataConstructor]
+    protected StorageSiteMutableDirectoryLibrary() { }
+
+    public StorageSiteMutableDirectoryLibrary(Uri directoryUri, LanguageSpec languageSpec, int timeout = 3) : base(directoryUri, languageSpec)
+    {
+      _timeout = timeout;
+    }
+
+    public virtual bool Add(ICode code) => StorageSiteExtensions.Create(this, code, _timeout);
+    public virtual bool Add(IEnumerable<ICode> codes)
+    {
+      var result = true;
+      foreach (var code in codes)
+        result &= StorageSiteExtensions.Create(this, code, _timeout);
+      return result;
+    }
+    public virtual bool Move(Uri uri, Uri newUri) => StorageSiteExtensions.Move(this, uri, newUri, _timeout);
+    public virtual bool Remove(Uri uri) => StorageSiteExtensions.Remove(this, uri, _timeout);
+  }
+}

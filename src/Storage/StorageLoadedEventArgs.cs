@@ -1,0 +1,8 @@
+namespace Rhino.Runtime.Code.Storage
+{
+  public class StorageLoadedEventArgs : StorageEventArgs
+  {
+    public StorageLoadedEventArgs()
+    { }
+  }
+}

@@ -1,0 +1,8 @@
+namespace Rhino.Runtime.Code.Storage
+{
+  public class StorageStoredEventArgs : StorageEventArgs
+  {
+    public StorageStoredEventArgs()
+    { }
+  }
+}
