@@ -26,11 +26,11 @@ namespace Rhino.Runtime.Code
       if (options.IncludeText)
         template.Text = (string)code.Text;
 
-      if (options.IncludeStage && code.StageStorage is IStageStorage sstorage)
-        template.StageStorage = new StorageTemplate() { Uri = sstorage.Uri, Title = sstorage.Title };
+      if (options.IncludeStage && code.StageStorage is StageStorage sstorage)
+        template.StageStorage = new StorageTemplate() { Uri = sstorage.Uri.ToString(), Title = sstorage.Uri.GetEndpointTitle() };
 
       if (options.IncludeStorage && code.Storage is IStorage cstorage)
-        template.Storage = new StorageTemplate() { Uri = cstorage.Uri, Title = cstorage.Title };
+        template.Storage = new StorageTemplate() { Uri = cstorage.Uri.ToString(), Title = cstorage.Title };
 
       if (options.IncludeEnviron && code.Environ is IEnviron envir)
         template.Environ = new EnvironTemplate { Id = envir.Id };

@@ -201,7 +201,7 @@ namespace Rhino.Runtime.Code
           string id, TargetRuntime runtime, LibraryBuildOptions options)
         {
           var name = id;
-          if (runtime != TargetRuntime.AllRuntimes)
+          if (runtime != TargetRuntime.Any)
             name += SPLITTER + runtime.GetValueName();
           if (options.BuildKind != BuildKind.All)
             name += SPLITTER + options.BuildKind.GetValueName();

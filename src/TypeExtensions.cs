@@ -8,7 +8,7 @@ namespace Rhino.Runtime.Code
 {
   internal static class TypeExtensions
   {
-    public static bool IsPrimitive(string name) => s_primitiveTypes.ContainsKey(name);
+    public static bool IsPrimitive(this string name) => s_primitiveTypes.ContainsKey(name);
     public static bool IsStatic(this Type type) => type.IsSealed && type.IsAbstract;
 
     // https://stackoverflow.com/a/457708
@@ -29,12 +29,12 @@ namespace Rhino.Runtime.Code
       return false;
     }
 
-    public static bool TryGetPrimitiveType(string name, out Type type)
+    public static bool TryGetPrimitiveType(this string name, out Type type)
     {
       return s_primitiveTypes.TryGetValue(name, out type);
     }
 
-    public static bool TryGetLoadedType(string name, out Type type)
+    public static bool TryGetLoadedType(this string name, out Type type)
     {
       type = null;
       foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
@@ -54,7 +54,7 @@ namespace Rhino.Runtime.Code
       return false;
     }
 
-    public static bool TryGetLoadedType(IEnumerable<string> namespaces, string name, out Type type)
+    public static bool TryGetLoadedType(this IEnumerable<string> namespaces, string name, out Type type)
     {
       type = null;
 

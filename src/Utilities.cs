@@ -11,7 +11,6 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
-using Rhino.Runtime.Code.Misc;
 
 namespace Rhino.Runtime.Code
 {

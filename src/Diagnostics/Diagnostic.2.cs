@@ -1,4 +1,3 @@
-using System.Runtime.Remoting.Messaging;
 using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;

@@ -1,4 +1,3 @@
-using System.Runtime.Remoting.Contexts;
 using Rhino.Runtime.Code.Serialization;
 
 namespace Rhino.Runtime.Code.Display

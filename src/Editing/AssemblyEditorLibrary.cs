@@ -175,7 +175,7 @@ namespace Rhino.Runtime.Code.Editing
         var uri = new Uri(nameSpace + "/", UriKind.Relative);
         var card = new EditorLibraryCard(nameSpace, null, _urlBuilder?.CreateUri(nameSpace));
         var path = new EditorLibraryPath(EditorLibraryKind.Namespace, uri, nameSpace, card);
-        if (filter != LibraryFilter.AnyEntry)
+        if (filter != EditorLibraryFilter.AnyEntry)
         {
           ExpandNamespace(path, filter);
           if (path.Paths.Any())
@@ -213,7 +213,7 @@ namespace Rhino.Runtime.Code.Editing
         if (typeDef.IsEnum)
         {
           var subPath = new EditorLibraryPath(EditorLibraryKind.Enum, uri, card);
-          if (filter != LibraryFilter.AnyEntry)
+          if (filter != EditorLibraryFilter.AnyEntry)
           {
             ExpandEnum(subPath, filter);
             if (subPath.Entries.Any() || isOverriden)
@@ -230,7 +230,7 @@ namespace Rhino.Runtime.Code.Editing
             attr |= EditorLibraryAttribute.Static;
 
           var subPath = new EditorLibraryPath(kind, uri, title, card, attr);
-          if (filter != LibraryFilter.AnyEntry)
+          if (filter != EditorLibraryFilter.AnyEntry)
           {
             ExpandType(subPath, filter);
             if (subPath.Paths.Any() || isOverriden)

@@ -30,6 +30,7 @@ namespace Rhino.Runtime.Code.Editing
         Constructor = 128,
         Method = 256,
         Event = 512,
-        Constant = 1024
+        Constant = 1024,
+        All = Namespace | Class | Struct | Union | Enum | Field | Property | Constructor | Method | Event | Constant
     }
 }

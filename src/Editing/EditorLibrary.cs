@@ -34,6 +34,19 @@ public abstract partial class EditorLibrary : IFastLibrary, IEquatable<ILibrary>
   {
   }
 
+  protected EditorLibrary(Uri baseUri, EditorLibraryPath root)
+  {
+    Base = baseUri ?? throw new ArgumentNullException(nameof(baseUri));
+    m_root = root ?? throw new ArgumentNullException(nameof(root));
+    _paths = new Dictionary<Uri, EditorLibraryPath> { [root.Uri] = root };
+    _emptyShelf = new EditorLibraryPath(EditorLibraryKind.Module, s_rootUri, EditorLibraryCard.Empty);
+  }
+
+  protected EditorLibrary()
+    : this(s_rootUri)
+  {
+  }
+
   #endregion
 
   #region factory

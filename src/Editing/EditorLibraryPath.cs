@@ -53,6 +53,22 @@ public sealed partial class EditorLibraryPath : EditorLibrary.IEditorLibraryPath
   /// <param name="title">The name of the new path.</param>
   /// <param name="card">The card attached to the new path.</param>
   /// <param name="attributes">The attributes of this new path.</param>
+  public EditorLibraryPath(EditorLibraryKind kind, Uri uri, EditorLibraryCard card, EditorLibraryAttribute attributes)
+  {
+    this.Kind = kind;
+    this.Uri = uri ?? throw new ArgumentNullException(nameof(uri));
+    this.Title = card?.Title;
+    this.Card = card;
+    this.Attributes = attributes;
+    this.IsRoot = EditorLibraryKind.Module == kind;
+    _paths = new HashSet<EditorLibraryPath>();
+    _entries = new HashSet<EditorLibraryEntry>();
+  }
+
+  public EditorLibraryPath(EditorLibraryKind kind, Uri uri, EditorLibraryCard card) : this(kind, uri, card, EditorLibraryAttribute.Empty)
+  {
+  }
+
   public EditorLibraryPath(EditorLibraryKind kind, Uri uri, string title, EditorLibraryCard card = default!, EditorLibraryAttribute attributes = default) : this(kind, uri, card, attributes)
   {
     this.Title = title;

@@ -8,7 +8,7 @@
  * of all fields. Read and Write store only set fields, each under a fixed key.
  */
 using System;
-using RhinoCode;
+using static Rhino.Runtime.Code.RhinoCode;
 using Rhino.Runtime.Code.Display;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Serialization;

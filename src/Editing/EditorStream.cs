@@ -3,7 +3,7 @@
  * for the virtual Write(string). When platform writing is enabled, that method forwards the text
  * to Platforms.WriteError for an error stream and to Platforms.Write otherwise.
  */
-using RhinoCode;
+using static Rhino.Runtime.Code.RhinoCode;
 using Rhino.Runtime.Code.Execution;
 
 namespace Rhino.Runtime.Code.Editing;

@@ -7,7 +7,7 @@
  * appearance under a second key.
  */
 using System;
-using RhinoCode;
+using static Rhino.Runtime.Code.RhinoCode;
 using Rhino.Runtime.Code.Display;
 using Rhino.Runtime.Code.Serialization;
 

@@ -119,7 +119,7 @@ namespace Rhino.Runtime.Code.Environments
     public override bool TryGetPath(out PackagePathSpec entry, Uri baseUri = null)
     {
       entry = null;
-      if (TryGetPath(out var filePath, baseUri))
+      if (TryGetPath(out string filePath, baseUri))
       {
         entry = new AssemblyPathSpec(Id, Version, filePath);
         return true;

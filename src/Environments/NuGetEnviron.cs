@@ -384,7 +384,7 @@ public class NuGetEnviron : Environ<NuGetPackage>
          Task.Run(async () =>
              await PackageExtractor.InstallFromSourceAsync(
                  pkgId,
-                 new LocalPackageArchiveDownloader(nupkgFilePath, nupkgFilePath, pkgId, NullLogger.Instance),
+                 new NuGet.Protocol.LocalPackageArchiveDownloader(nupkgFilePath, nupkgFilePath, pkgId, NullLogger.Instance),
                  pathResolver,
                  extractCtx,
                  cancellation.Token)

@@ -27,7 +27,7 @@ namespace Rhino.Runtime.Code.Execution
 			if (context == null)
 				throw new ArgumentNullException(nameof(context));
 
-			if (context.CachePolicy == CachePolicy.NoCache)
+			if (context.CachePolicy == CachePolicy.NeverCache)
 				return false;
 			else if (CachePolicy.CacheUniqueBuild == context.CachePolicy)
 				return MatchesKind(context);

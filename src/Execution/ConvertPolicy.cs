@@ -15,7 +15,18 @@ namespace Rhino.Runtime.Code.Execution
         [EnumValueName("debug")]
         Debug = 1,
         [EnumValueName("profile")]
-        Profile = 2
+        Profile = 2,
+        // kinds above Build trace their runs
+        [EnumValueName("run")]
+        Build = Run,
+        [EnumValueName("release")]
+        Release = -1,
+        [EnumValueName("trace")]
+        Trace = 3,
+        [EnumValueName("script")]
+        Script = 4,
+        [EnumValueName("all")]
+        All = -2
     }
 
     public enum CachePolicy

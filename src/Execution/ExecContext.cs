@@ -12,6 +12,16 @@ namespace Rhino.Runtime.Code.Execution
         ContextIdentity CurrentContext { get; }
     }
 
+    public interface IExecTracerResults
+    {
+        int GetRunCount();
+
+        ContextIdentity GetLastContext();
+        ContextIdentity GetLastContext(int run);
+
+        IEnumerable<ContextIdentity> GetContexts(int run);
+    }
+
     public interface IExecTracer
     {
         event ExecTracerAttachedEventHandler Attached;

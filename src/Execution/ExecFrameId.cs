@@ -50,7 +50,7 @@ namespace Rhino.Runtime.Code.Execution
         return;
       }
 
-      Name = ctorInfo.GetCtorRepr(shortenName: true);
+      Name = ctorInfo.GetCtorRepr(full: false);
     }
 
     public ExecFrameId(MethodInfo methodInfo)
@@ -62,7 +62,7 @@ namespace Rhino.Runtime.Code.Execution
         return;
       }
 
-      Name = methodInfo.GetMethodRepr(shortenName: true);
+      Name = methodInfo.GetMethodRepr(full: false);
     }
 
     public ExecFrameId(MethodBase methodBase)
@@ -74,7 +74,7 @@ namespace Rhino.Runtime.Code.Execution
         return;
       }
 
-      Name = methodBase.GetMethodRepr(shortenName: true);
+      Name = methodBase.GetMethodRepr(full: false);
     }
 
     public ExecFrameId(ExecFrameId threadId)

@@ -7,6 +7,12 @@ using System.Text.RegularExpressions;
 namespace Rhino.Runtime.Code.Execution
 {
 
+	public static class ExecSpecifierExtensions
+	{
+		public static ExecSpecifierResult GetExecSpecs(this TextContainer text) =>
+			new ExecSpecifierByText().Specify(new SourceCode(Languages.LanguageSpec.Any, text));
+	}
+
 	public sealed class ExecSpecifierByText : CodeSpecifierByText<ExecSpecifierResult>, ICodeExecSpecifier
 	{
 		private static readonly Regex s_platformSpecFinder = new Regex(@"^(\/\/|#)\s+platform:\s+(?<spec>(.+))?$", RegexOptions.IgnoreCase);

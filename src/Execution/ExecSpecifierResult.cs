@@ -6,6 +6,8 @@ using System.Linq;
 
 namespace Rhino.Runtime.Code.Execution
 {
+	public interface ICodeExecSpecifier : ICodeSpecifier<ExecSpecifierResult>, ICodeSpecifier { }
+
 	public sealed class ExecSpecifierResult : CodeSpecifierResult
 	{
 		public static ExecSpecifierResult NotSpecified { get; } = new ExecSpecifierResult();
@@ -99,7 +101,7 @@ namespace Rhino.Runtime.Code.Execution
 			return _hasAsync;
 		}
 
-		public bool GetAsyncOrDefault(bool defaultValue)
+		public bool GetAsyncOrDefault(bool defaultValue = false)
 		{
 			if (!_hasAsync)
 				return defaultValue;

@@ -8,7 +8,8 @@ namespace Rhino.Runtime.Code.Execution
         Call = 0,
         Line = 1,
         Return = 2,
-        Exception = 3
+        Exception = 3,
+        Unknown = 4
     }
 
     public enum ExecFrameStackState

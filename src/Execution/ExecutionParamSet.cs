@@ -36,6 +36,8 @@ namespace Rhino.Runtime.Code.Execution
         string TypeName { get; }
     }
 
+    public interface IParamValueMarshaller : IParamValueConverter { }
+
     public interface IParamValueCollectionConverter : IParamValueConverter
     {
         ParamType ElementType { get; }

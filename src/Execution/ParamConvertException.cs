@@ -31,6 +31,9 @@ namespace Rhino.Runtime.Code.Execution
 		public ParamConvertException(Type fromType, IParamValueConverter converter)
 			: this(fromType?.GetTypeRepr(), converter?.TypeName) { }
 
+		public ParamConvertException(ParamValue paramValue, IParamValueConverter converter)
+			: this(paramValue.Value?.GetType(), converter) { }
+
 		public ParamConvertException(ParamValue paramValue)
 			: this(paramValue, paramValue.Converter) { }
 
@@ -56,6 +59,9 @@ namespace Rhino.Runtime.Code.Execution
 
 		public ParamConvertException(string paramName, Type fromType, IParamValueConverter converter)
 			: this(paramName, fromType?.GetTypeRepr(), converter?.TypeName) { }
+
+		public ParamConvertException(string paramName, ParamValue paramValue, IParamValueConverter converter)
+			: this(paramName, paramValue.Value?.GetType(), converter) { }
 
 		public ParamConvertException(string paramName, ParamValue paramValue)
 			: this(paramName, paramValue, paramValue.Converter) { }

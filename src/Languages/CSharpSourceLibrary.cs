@@ -4,9 +4,6 @@ using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Execution.Roslyn;
-using Rhino.Runtime.Code.Extensions;
-using Rhino.Runtime.Code.Platforms;
-using Rhino.Runtime.Code.Platforms.Installed;
 using Rhino.Runtime.Code.Projects;
 
 namespace Rhino.Runtime.Code.Languages
@@ -67,7 +64,7 @@ namespace Rhino.Runtime.Code.Languages
             environ: NuGetEnvirons.User.Shared,
             references: out var references,
             diagnosis: out var diagnosis,
-            syncDir: null))
+            baseUri: null))
           {
             foreach (var r in references)
               r.TryLoad();
@@ -100,7 +97,7 @@ namespace Rhino.Runtime.Code.Languages
         environ: NuGetEnvirons.User.Shared,
         references: out var packagereferences,
         diagnosis: out var diagnosis,
-        syncDir: Base))
+        baseUri: Base))
       {
         foreach (var reference in packagereferences)
           yield return reference;

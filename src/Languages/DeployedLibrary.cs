@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Extensions;
-using Rhino.Runtime.Code.Platforms.Installed;
 using Rhino.Runtime.Code.Registry;
 using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;

@@ -16,4 +16,6 @@ namespace Rhino.Runtime.Code.Languages
         CompileReference Build(LibraryBuildContext context);
         PackageSpecEntrySet QueryPackageSpecs();
     }
+
+    public interface ILanguageSourceLibrary : ILanguageLibrary { }
 }

@@ -20,6 +20,18 @@ namespace Rhino.Runtime.Code.Languages
         void EndSupport(Code code);
     }
 
+    public interface ISupportTextTransformer { }
+
+    public interface ISupportDiagnoseTransformer : ISupportTextTransformer<DiagnoseOptions> { }
+
+    public interface ISupportFormatTransformer : ISupportTextTransformer<FormatOptions> { }
+
+    public interface ISupportHoverTransformer : ISupportTextWithPositionTransformer<HoverOptions> { }
+
+    public interface ISupportCompleteTransformer : ISupportTextWithPositionTransformer<CompleteOptions> { }
+
+    public interface ISupportCompleteSignatureTransformer : ISupportTextWithPositionTransformer<CompleteSignatureOptions> { }
+
     public interface ISupportTextTransformer<TOptions> : ISupportTextTransformer
     {
         bool Transform(ICode code, string text, TOptions options, out string xformedText);

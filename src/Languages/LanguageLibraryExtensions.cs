@@ -128,7 +128,7 @@ namespace Rhino.Runtime.Code.Languages
       var name = (library.Name + "_" + guid);
       var version = ProjectVersion.Next(0, 1).ToVersion();
       var sourceEntries = library.GetSources(context).Append(
-        CSharpCompiler.CreateLibraryAssemblyInfo(guid: id, title: name, version: version, id: id, library: library).GetCompileSource());
+        CSharpCompiler.CreateLibraryAssemblyInfo(id: id, name: name, version: version, sourceId: id, library: library).GetCompileSource());
       var references = library.GetReferences(context);
 
       return new CSharpCompileRequest(context, name, sourceEntries, references, null, true, false);

@@ -35,7 +35,7 @@ namespace Rhino.Runtime.Code.Languages
 
         public LanguageSpec(SpecTaxonomy taxonomy, Version version) : base(taxonomy, version) { }
 
-        public LanguageSpec(SpecTaxonomy taxonomy, string version) : base(taxonomy, version) { }
+        public LanguageSpec(SpecTaxonomy taxonomy, string version) : base(taxonomy, (SpecVersion)version) { }
         
         public LanguageSpec(string taxonomy) : this((SpecTaxonomy)taxonomy, SpecVersion.Any) { }
         

@@ -6,8 +6,6 @@
  */
 using System;
 using System.Threading.Tasks;
-using Rhino.Runtime.Code.Languages.Diagnostics;
-using Rhino.Runtime.Code.Threading;
 
 namespace Rhino.Runtime.Code.Languages
 {

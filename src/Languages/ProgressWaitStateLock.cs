@@ -5,7 +5,6 @@
  * answer itself. IsWaiting is true between Wait and Continue.
  */
 using System.Threading;
-using Rhino.Runtime.Code.Threading;
 
 namespace Rhino.Runtime.Code.Languages
 {

@@ -58,7 +58,7 @@ namespace Rhino.Runtime.Code.Languages
       if (!string.IsNullOrWhiteSpace(text))
       {
         var ln = TextPosition.Start.LineNumber;
-        foreach (var line in text.ToLinesLazy(trimLastEmpty: true, skipWhiteSpace: false))
+        foreach (var line in text.ToLinesLazy(includeLastEmptyLine: false))
         {
           if (ln >= 32)
             break;

@@ -22,4 +22,6 @@ namespace Rhino.Runtime.Code.Logging
         void Purge();
         void Purge(TimeSpan timeSpan);
     }
+
+    public interface IDisposableLogger : ILogger, IDisposable { }
 }

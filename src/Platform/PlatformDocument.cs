@@ -1,5 +1,4 @@
 using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Extensibility;
 
 namespace Rhino.Runtime.Code.Platform {
   /// <summary>

@@ -6,9 +6,7 @@ using System.Linq;
 using Rhino.Runtime.Code.Display;
 using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;
-#if Platform
 using Rhino.Runtime.Code.Platform;
-#endif // Platform
 
 namespace Rhino.Runtime.Code.Projects
 {

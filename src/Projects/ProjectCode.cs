@@ -105,9 +105,9 @@ namespace Rhino.Runtime.Code.Projects
     public override Code CreateCode()
     {
       // Create the code
-      var code = RhinoCode.Languages.QueryLatest(this, queryLegacy: true).CreateCode(Id, Uri.GetStorage());
+      var code = RhinoCode.Languages.QueryLatest(this, readText: true).CreateCode(Id, Uri.GetStorage());
       
-      if (HasTitle())
+      if (this.HasTitle())
         code.Title = Title;
       
       return code;
@@ -177,8 +177,8 @@ namespace Rhino.Runtime.Code.Projects
       if (reader.TryReadBoolean("legacy", out bool legacy))
       {
         Exposure = legacy
-          ? ProjectCodeExposure.Legacy
-          : ProjectCodeExposure.Normal;
+          ? ProjectCodeExposure.ExposeLegacy
+          : ProjectCodeExposure.Expose;
 
         if (reader.TryReadBoolean("canPublish", out bool canPublish) && !canPublish)
           Exposure = ProjectCodeExposure.Exclude;
@@ -224,7 +224,7 @@ namespace Rhino.Runtime.Code.Projects
     protected virtual void WriteExposure(IWriter writer, string name)
     {
       // By default, normal exposure is not writen out
-      if (Exposure != ProjectCodeExposure.Normal)
+      if (Exposure != ProjectCodeExposure.Expose)
       {
         writer.WriteEnum(name, Exposure);
       }

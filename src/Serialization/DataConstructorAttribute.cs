@@ -1,4 +1,3 @@
-using Rhino.Runtime.Code.Values;
 using System;
 
 namespace Rhino.Runtime.Code.Serialization

@@ -3,20 +3,12 @@ using System.Diagnostics.CodeAnalysis;
 using Rhino.Runtime.Code.Text;
 using System;
 using System.Xml.Serialization;
-using Rhino.Runtime.Code.Declarations;
-using Rhino.Runtime.Code.Dependencies;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Registry;
 using Rhino.Runtime.Code.Serialization;
-using Rhino.Runtime.Code.Statements;
 using Rhino.Runtime.Code.Storage;
 using Rhino.Runtime.Code.Storage.Local;
-using Rhino.Runtime.Code.Storage.Packages;
 using Rhino.Runtime.Code.Storage.Remote;
-using Rhino.Runtime.Code.Storage.Standard;
-using Rhino.Runtime.Code.Storage.Web;
-using Rhino.Runtime.Code.Tokens;
-using Rhino.Runtime.Code.Values;
 
 namespace Rhino.Runtime.Code.Serialization
 {

@@ -1,4 +1,3 @@
-using Rhino.Runtime.Code.Serialization.Converters;
 using System;
 using System.Linq;
 using System.Reflection;

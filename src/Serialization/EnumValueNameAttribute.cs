@@ -1,4 +1,3 @@
-using Rhino.Runtime.Code.Serialization.Converters;
 using System;
 
 namespace Rhino.Runtime.Code.Serialization

@@ -1,5 +1,4 @@
 using System;
-using Rhino.Runtime.Code.Exceptions;
 
 namespace Rhino.Runtime.Code.Serialization
 {

@@ -2,6 +2,12 @@ using System;
 
 namespace Rhino.Runtime.Code.Storage
 {
+    public enum StorageStatus { NotStored, Expired, Current }
+
+    public enum StageStatus { Current, Expired }
+
+    public enum StorableSerializerContext { Stage, StageSignatureCheck, Store, StorageSignatureCheck }
+
     public interface IStorable
     {
         StageStorage StageStorage { get; }

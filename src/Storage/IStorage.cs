@@ -5,6 +5,14 @@ namespace Rhino.Runtime.Code.Storage
 {
     public delegate void StorageEventHandler(IStorage storage, StorageEventArgs args);
 
+    public enum StorageEventFilter { None, Uri, Contents }
+
+    public enum StorageComparison { Uri, UriAndContents }
+
+    public enum StorageEvent { Init, Load, Update, Store }
+
+    public enum StorageChangeKind { Changed, Deleted, Loaded, Stored, Renamed, ReadOnlyChanged }
+
     public interface IStorage : 
         IEquatable<IStorage>, 
         IDisposable

@@ -39,4 +39,15 @@ namespace Rhino.Runtime.Code.Storage
     {
         bool EnumerateHidden { get; set; }
     }
+
+    public interface IStorageSiteFastLibrary : IStorageSiteLibrary, IFastLibrary { }
+
+    public interface IStorageSiteMutableLibrary : IStorageSiteLibrary
+    {
+        bool IsReadOnly { get; }
+        bool Add(ICode code);
+        bool Add(IEnumerable<ICode> codes);
+        bool Move(Uri uri, Uri newUri);
+        bool Remove(Uri uri);
+    }
 }

@@ -63,8 +63,8 @@ namespace Rhino.Runtime.Code.Storage
     {
       var lines = Characters.ToLines(true);
       return new TextSize(
-        lines: lines.Length,
-        columns: lines.Select((l) => l.TrimEndNewLine().Length).Max()
+        height: lines.Length,
+        width: lines.Select((l) => l.TrimEndNewLine().Length).Max()
       );
     }
 
@@ -102,5 +102,12 @@ namespace Rhino.Runtime.Code.Storage
     /// </summary>
     static public string ComputeSignature(string chars) =>
       StorageData.ComputeSignature(GetBytes(chars, Encoding.UTF8));
+  }
+
+  public static class StorageCharDataExtensions
+  {
+    public static string ComputeSignature(this string chars) => StorageCharData.ComputeSignature(chars);
+
+    public static string GetCharacters(this StorageData data) => StorageCharData.GetCharacters(data);
   }
 }

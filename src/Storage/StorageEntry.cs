@@ -72,7 +72,7 @@ namespace Rhino.Runtime.Code.Storage
     /// </summary>
     public override Code CreateCode()
     {
-      var language = RhinoCode.Languages.QueryLatest(this, strict: true);
+      var language = RhinoCode.Languages.QueryLatest(this, readText: true);
       if (language != null)
       {
         var code = language.CreateCode(

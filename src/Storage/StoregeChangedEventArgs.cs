@@ -7,7 +7,7 @@ using System;
 
 namespace Rhino.Runtime.Code.Storage
 {
-  public class StorageChangedEventArgs: EventArgs
+  public class StorageChangedEventArgs: StorageEventArgs
   {
     public StorageChangeKind Kind { get; }
 

@@ -6,6 +6,19 @@ using System.Linq;
 
 namespace Rhino.Runtime.Code.Text
 {
+  public interface ICodeSourceTransformer : ICodeTransformer
+  {
+    ITextPositionConverter PositionConverter { get; }
+  }
+
+  public interface ITextPositionConverter
+  {
+    IDictionary<TextPosition, TextPosition> Convert(IEnumerable<TextPosition> positions);
+    TextPosition Convert(TextPosition position);
+    IEnumerable<Diagnostic> Convert(IEnumerable<Diagnostic> diagnostics);
+    Diagnostic Convert(Diagnostic diagnostic);
+  }
+
   public abstract class CodeSourceTransformer : CodeTransformer, ICodeSourceTransformer, ITextPositionConverter
   {
     public TextPositionConverter PositionConverter { get; protected set; }

@@ -2,6 +2,17 @@ using System;
 
 namespace Rhino.Runtime.Code.Text
 {
+  public interface ICodeSpecifier
+  {
+    bool Specifies<T>();
+    object Specify(ICode code);
+  }
+
+  public interface ICodeSpecifier<TResult> : ICodeSpecifier
+  {
+    new TResult Specify(ICode code);
+  }
+
 #pragma warning disable CA1036 // Override methods on comparable types (check done manually)
   public abstract class CodeSpecifierResult : IEquatable<ICode>
   {

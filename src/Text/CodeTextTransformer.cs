@@ -2,6 +2,10 @@ using Rhino.Runtime.Code.Execution;
 
 namespace Rhino.Runtime.Code.Text
 {
+  public interface ICodeTextTransformer : ICodeTransformer { }
+
+  public interface ICodeTextTransformer<TOptions> : ICodeTextTransformer where TOptions : CodeTransformOptions { }
+
   public abstract class CodeTextTransformer : CodeTransformer, ICodeTextTransformer
   { }
 

@@ -3,6 +3,11 @@ using Rhino.Runtime.Code.Storage;
 
 namespace Rhino.Runtime.Code.Text
 {
+  public interface ICodeTransformer
+  {
+    bool Transform(BuildContext context, ICode code, string text, out string xformedText, CodeTransformOptions options);
+  }
+
   public abstract class CodeTransformer : ICodeTransformer
   {
     public abstract bool Transform(BuildContext context, ICode code, string text, out string xformedText, CodeTransformOptions options);

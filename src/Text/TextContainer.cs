@@ -42,6 +42,8 @@ namespace Rhino.Runtime.Code.Text
     }
   }
 
+  public enum TextTransformPolicy { AlwaysTransform, OnlyTransformOnSet, OnlyTransformOnPatch }
+
   public abstract class TextContainer : IEquatable<TextContainer>
   {
     readonly ReaderWriterLockSlim _textLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);

@@ -70,6 +70,13 @@ namespace Rhino.Runtime.Code.Text
     }
   }
 
+  public interface ITextSearchReplaceCriteria : ITextSearchCriteria
+  {
+    string ReplaceTerm { get; }
+    bool TryReplace(string text, TextSearchMatch match, out string xformed);
+    bool IsValid();
+  }
+
   public class TextSearchReplaceCriteria : TextSearchCriteria, ITextSearchReplaceCriteria, IEquatable<TextSearchReplaceCriteria>
   {
     protected TextSearchReplaceCriteria() { }

@@ -6,6 +6,15 @@ using System.Text.RegularExpressions;
 
 namespace Rhino.Runtime.Code.Text
 {
+  public interface ITextSearchCriteria
+  {
+    string SearchTerm { get; }
+    bool IsRegex { get; }
+    bool IsCaseSensitive { get; }
+    bool Matches(string text);
+    IEnumerable<TextSearchMatch> GetMatches(string text);
+  }
+
   public class TextSearchCriteria : ITextSearchCriteria, IEquatable<TextSearchCriteria>
   {
     public static TextSearchCriteria Any { get; } = new TextSearchCriteria(new Regex(".*"), false);

@@ -1,7 +1,6 @@
 using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages;
-using Rhino.Runtime.Code.Languages.Transformers;
 
 using System;
 using System.Collections.Generic;
@@ -9,6 +8,8 @@ using System.Linq;
 
 namespace Rhino.Runtime.Code.Text
 {
+  public enum SourceGroup { Build, Trace }
+
   public sealed class TransformerStack
   {
     // Local buildContext for primarily transforming text.

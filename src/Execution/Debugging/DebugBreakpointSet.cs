@@ -6,7 +6,6 @@ using Rhino.Runtime.Code.Serialization;
 
 namespace Rhino.Runtime.Code.Execution.Debugging
 {
-    public delegate void DebugBreakpointCollectionChangedEventHandler(object caller);
 
     public sealed class DebugBreakpointSet : ConcurrentHashSet<DebugBreakpoint>, ISerializable
     {

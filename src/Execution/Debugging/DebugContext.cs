@@ -1,5 +1,4 @@
 using System;
-using Rhino.Runtime.Code.Execution.Parsing;
 
 namespace Rhino.Runtime.Code.Execution.Debugging
 {

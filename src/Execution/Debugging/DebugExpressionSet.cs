@@ -4,7 +4,6 @@ using Rhino.Runtime.Code.Serialization;
 
 namespace Rhino.Runtime.Code.Execution.Debugging
 {
-    public delegate void DebugExpressionSetChangedEventHandler(object caller);
 
     public sealed class DebugExpressionSet : ConcurrentHashSet<DebugExpression>, ISerializable
     {

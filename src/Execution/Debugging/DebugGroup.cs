@@ -1,4 +1,3 @@
-using Rhino.Runtime.Code.Execution.Collections;
 
 namespace Rhino.Runtime.Code.Execution.Debugging
 {

@@ -87,7 +87,7 @@ namespace Rhino.Runtime.Code.Execution.Debugging
                 }
             }
 
-            if (isExp && DebugPauseOnExceptionPolicy.PauseOnAll == controls.PauseOnExceptionPolicy)
+            if (isExp && DebugPauseOnExceptionPolicy.PauseOnAny == controls.PauseOnExceptionPolicy)
             {
                 return true;
             }
@@ -170,7 +170,7 @@ namespace Rhino.Runtime.Code.Execution.Debugging
         private bool CanPauseWithPausePolicy(DebugControls controls, ExecFrame frame)
         {
             if (ExecEvent.Exception == frame.Event
-                && DebugPauseOnExceptionPolicy.PauseOnAll != controls.PauseOnExceptionPolicy)
+                && DebugPauseOnExceptionPolicy.PauseOnAny != controls.PauseOnExceptionPolicy)
                 return false;
             return true;
         }

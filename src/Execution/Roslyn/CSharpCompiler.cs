@@ -40,7 +40,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
 
         var emitResult = csharpCompilation.Emit(
             dllStream, null, null, null, resources,
-            emitOptions: emitOptions);
+            options: emitOptions);
 
         diagnosis = new Diagnosis(
             emitResult.Diagnostics.Select(d => new Rhino.Runtime.Code.Diagnostics.Diagnostic(d)));
@@ -112,7 +112,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
           optimizationLevel: OptimizationLevel.Debug
           )
         .WithOverflowChecks(true)
-        .WithPlatform(Platform.AnyCpu)
+        .WithPlatform(Microsoft.CodeAnalysis.Platform.AnyCpu)
         .WithOptimizationLevel(optimizationLevel)
         .WithAllowUnsafe(cr.AllowUnsafe);
 

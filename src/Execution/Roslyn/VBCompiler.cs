@@ -37,7 +37,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
 
         var emitResult = csharpCompilation.Emit(
             dllStream, null, null, null, resources,
-            emitOptions: emitOptions);
+            options: emitOptions);
 
         diagnosis = new Diagnosis(
             emitResult.Diagnostics.Select(d => new Rhino.Runtime.Code.Diagnostics.Diagnostic(d)));
@@ -72,7 +72,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
         rootNamespace: null,
         assemblyIdentityComparer: null)
         .WithOverflowChecks(true)
-        .WithPlatform(Platform.AnyCpu)
+        .WithPlatform(Microsoft.CodeAnalysis.Platform.AnyCpu)
         .WithOptimizationLevel(
           cr.Kind == BuildKind.Debug
             ? OptimizationLevel.Debug

@@ -8,6 +8,10 @@ namespace Rhino.Runtime.Code.Storage.Local
         {
             return false;
         }
+        public override IStorageSiteContext Open<TParent>(TParent _1, StorageSiteTheme _2)
+        {
+            return null;
+        }
 
         public override StorageSiteIdentity Id { get; } = new StorageSiteIdentity("Local Drive", "teltera.console.file");
     }

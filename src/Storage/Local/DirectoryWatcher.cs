@@ -3,6 +3,8 @@ using System.IO;
 
 namespace Rhino.Runtime.Code.Storage.Local
 {
+    public delegate void DirectoryWatcherEventHandler();
+
     /// <summary>
     /// Directory watcher that emits an empty event for all first-level files or directories changes in a directory.
     /// </summary>

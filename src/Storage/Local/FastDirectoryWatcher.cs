@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace Rhino.Runtime.Code.Storage.Local
 {
+    public delegate void FastDirectoryWatcherEventHandler();
+
     /// <summary>
     /// Directory watcher that emits an empty event for all first-level files or directories changes in a directory.
     /// This type is faster to refsh watch filters than a <see cref="DirectoryWatcher"/>, but cannot watch subdirs.

@@ -1,7 +1,6 @@
 using System.IO;
 using System;
 using System.Collections.Generic;
-using Rhino.Runtime.Code.Values;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Registry;
 using Rhino.Runtime.Code.Serialization;
@@ -10,11 +9,7 @@ using Rhino.Runtime.Code.Text;
 using System.Linq;
 using System.Collections;
 using Rhino.Runtime.Code.Diagnostics;
-using Rhino.Runtime.Code.Operations;
 using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Dependencies;
-using Rhino.Runtime.Code.Compilation;
-using Rhino.Runtime.Code.Header;
 
 namespace Rhino.Runtime.Code.Storage.Local
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Rhino.Runtime.Code.Values;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Registry;
 using Rhino.Runtime.Code.Serialization;
@@ -9,11 +8,7 @@ using Rhino.Runtime.Code.Text;
 using System.Linq;
 using System.Collections;
 using Rhino.Runtime.Code.Diagnostics;
-using Rhino.Runtime.Code.Operations;
 using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Dependencies;
-using Rhino.Runtime.Code.Compilation;
-using Rhino.Runtime.Code.Header;
 
 namespace Rhino.Runtime.Code.Storage.Local
 {

@@ -1,5 +1,4 @@
 using System;
-using Rhino.Runtime.Code.Values;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Registry;
 using Rhino.Runtime.Code.Serialization;
@@ -7,11 +6,7 @@ using Rhino.Runtime.Code.Storage.Local;
 using Rhino.Runtime.Code.Text;
 using System.Linq;
 using Rhino.Runtime.Code.Diagnostics;
-using Rhino.Runtime.Code.Operations;
 using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Dependencies;
-using Rhino.Runtime.Code.Compilation;
-using Rhino.Runtime.Code.Header;
 
 namespace Rhino.Runtime.Code.Storage.Local
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Rhino.Runtime.Code.Values;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Registry;
 using Rhino.Runtime.Code.Serialization;
@@ -10,15 +9,8 @@ using Rhino.Runtime.Code.Storage.Local;
 using Rhino.Runtime.Code.Text;
 using System.Collections;
 using Rhino.Runtime.Code.Diagnostics;
-using Rhino.Runtime.Code.Operations;
 using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Dependencies;
-using Rhino.Runtime.Code.Compilation;
-using Rhino.Runtime.Code.Header;
-using Rhino.Runtime.Code.Storage.Packages;
-using Rhino.Runtime.Code.Storage.Web;
 using Rhino.Runtime.Code.Storage.Remote;
-using Rhino.Runtime.Code.Storage.Standard;
 
 namespace Rhino.Runtime.Code.Storage.Local
 {

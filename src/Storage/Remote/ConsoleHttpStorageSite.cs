@@ -36,6 +36,25 @@ namespace Rhino.Runtime.Code.Storage.Remote
             return null;
         }
 
+        public override bool Move(Uri uri, Uri newUri)
+        {
+            return false;
+        }
+        public override bool Delete(Uri uri)
+        {
+            return false;
+        }
+        public override IStorageSiteLibrary Query(Uri uri, LanguageSpec languageSpec)
+        {
+            var entry = new StorageEntry(uri);
+            return new StorageEntryLibrary(new Uri(uri, "."), entry.LanguageSpec, entry);
+        }
+        public override IStorageSiteFastLibrary QueryFast(Uri uri, LanguageSpec languageSpec)
+        {
+            var entry = new StorageEntry(uri);
+            return new StorageEntryFastLibrary(new Uri(uri, "."), entry.LanguageSpec, entry);
+        }
+
         public override bool CanOpen<TParent>()
         {
             return false;
