@@ -8,7 +8,7 @@ namespace Rhino.Runtime.Code
 {
   public class CodeState : Template
   {
-    public override Code CreateCode() => ICodeExtensions.CreateCode(this);
+    public override Code CreateCode() => RhinoCode.CreateCode(this);
 
     protected readonly string m_signature = string.Empty;
 

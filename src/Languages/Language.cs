@@ -100,10 +100,10 @@ namespace Rhino.Runtime.Code.Languages
         if (!TryCreateCodeFromText(code.Id, code.Text, out codeFromStorage))
           throw new CodeException($"Failed to create code from {code}");
 
-      codeFromStorage.SetTitle(codeFromStorage);
-      codeFromStorage.SetText(codeFromStorage);
-      codeFromStorage.SetEnviron(codeFromStorage);
-      codeFromStorage.SetParams(codeFromStorage);
+      codeFromStorage.SetTitle(code);
+      codeFromStorage.SetText(code);
+      codeFromStorage.SetEnviron(code);
+      codeFromStorage.SetParams(code);
 
       return codeFromStorage;
     }

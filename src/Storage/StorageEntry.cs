@@ -214,7 +214,7 @@ namespace Rhino.Runtime.Code.Storage
       }
       else
       {
-        if (!code.Uri.IsAbsoluteUri)
+        if (code.Uri.IsAbsoluteUri)
           throw new StorageException("Code can not have absolute uri");
 
         this.Uri = new Uri(baseUri, code.Uri);
