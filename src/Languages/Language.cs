@@ -100,8 +100,10 @@ namespace Rhino.Runtime.Code.Languages
         if (!TryCreateCodeFromText(code.Id, code.Text, out codeFromStorage))
           throw new CodeException($"Failed to create code from {code}");
 
-      codeFromStorage.SetTitle(code);
-      codeFromStorage.SetText(code);
+      if (code.HasTitle())
+        codeFromStorage.SetTitle(code);
+      if (code.HasText())
+        codeFromStorage.SetText(code);
       codeFromStorage.SetEnviron(code);
       codeFromStorage.SetParams(code);
 
