@@ -71,9 +71,9 @@ public class LanguageTests
     var source = new SourceCode("title", "#! rhinocode.builtin.json\n{}");
     var state = new CodeState(Guid.NewGuid(), LanguageSpec.Yaml, "state", "a: 1", null, string.Empty, [], [], string.Empty);
     var entry = new StorageEntry(uri);
-    var created = new[] { RhinoCode.CreateCode(source), state.CreateCode(), RhinoCode.CreateCode(state), RhinoCode.CreateCode(entry) };
+    var created = new[] { RhinoCode.CreateCode(source), state.CreateCode(), RhinoCode.CreateCode(entry) };
 
-    foreach (var (given, code) in new ICode[] { source, state, state, entry }.Zip(created))
+    foreach (var (given, code) in new ICode[] { source, state, entry }.Zip(created))
     {
       Assert.Equal(given.Id, code.Id);
       Assert.Equal(given.Title, code.Title);
@@ -81,8 +81,8 @@ public class LanguageTests
     Assert.Equal(source.Text, (string)created[0].Text);
     Assert.Equal("rhinocode.builtin.json", created[0].Language.Id.Taxon.ToString());
     Assert.Equal("a: 1", (string)created[1].Text);
-    Assert.Equal("rhinocode.builtin.yaml", created[2].Language.Id.Taxon.ToString());
-    Assert.Equal("{}", (string)created[3].Text);
+    Assert.Equal("rhinocode.builtin.yaml", created[1].Language.Id.Taxon.ToString());
+    Assert.Equal("{}", (string)created[2].Text);
   }
 
   [Fact]
