@@ -600,7 +600,7 @@ namespace Rhino.Runtime.Code
       try
       {
         code = CreateCode(icode);
-        return true;
+        return code is not null;
       }
       catch
       {
