@@ -82,7 +82,7 @@ namespace Rhino.Runtime.Code.Editing
 
     public override void Expand(EditorLibraryPath path, EditorLibraryFilter filter)
     {
-      var kind = EditorLibraryKind.Module;
+      var kind = Enum.GetValues<EditorLibraryKind>().Where(filter.MatchesKind).Aggregate(EditorLibraryKind.Module, (k, v) => k | v);
       if (kind.HasFlag(EditorLibraryKind.Constant))
         kind |= EditorLibraryKind.Enum;
       if (kind.HasFlag(EditorLibraryKind.Field) || kind.HasFlag(EditorLibraryKind.Property) || kind.HasFlag(EditorLibraryKind.Constructor) || kind.HasFlag(EditorLibraryKind.Method) || kind.HasFlag(EditorLibraryKind.Event))
@@ -224,7 +224,7 @@ namespace Rhino.Runtime.Code.Editing
         }
         else
         {
-          var kind = typeDef.IsClass ? EditorLibraryKind.Class : EditorLibraryKind.Struct;
+          var kind = typeDef.IsValueType ? EditorLibraryKind.Struct : EditorLibraryKind.Class;
           var attr = EditorLibraryAttribute.Empty;
           if (typeDef.IsAbstract && typeDef.IsSealed)
             attr |= EditorLibraryAttribute.Static;
@@ -525,7 +525,7 @@ namespace Rhino.Runtime.Code.Editing
         return false;
 
       var repr = methodDef.GetRepr();
-      var uri = new Uri($"{path.Uri}/{repr}", UriKind.Relative);
+      var uri = new Uri($"{path.Uri}{repr}", UriKind.Relative);
       var card = new EditorLibraryCard(repr, null, _urlBuilder?.CreateUri(typeDef, methodDef));
       var attr = methodDef.IsStatic ? EditorLibraryAttribute.Static : 0;
       entry = new EditorLibraryEntry(EditorLibraryKind.Method, uri, repr, card, attr);

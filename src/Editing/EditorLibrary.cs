@@ -231,7 +231,13 @@ public abstract partial class EditorLibrary : IFastLibrary, IEquatable<ILibrary>
     }
   }
 
-  protected void OnLibraryChanged() { Changed?.Invoke(this); }
+  protected void OnLibraryChanged()
+  {
+    _paths.Clear();
+    foreach (var path in Paths)
+      _paths[path.Uri] = path;
+    Changed?.Invoke(this);
+  }
 
   #endregion
 
