@@ -77,7 +77,7 @@ static class EditSample
 
   static string Build(string name, bool withDocs)
   {
-    var dir = Path.Combine(Path.GetTempPath(), "rhinocode-tests-editing-" + Environment.ProcessId);
+    var dir = Path.Combine(Host.Directory, "editing-sample");
     Directory.CreateDirectory(dir);
     var tree = CSharpSyntaxTree.ParseText(Source, new CSharpParseOptions(documentationMode: DocumentationMode.Diagnose));
     var compilation = CSharpCompilation.Create(name, new[] { tree },
