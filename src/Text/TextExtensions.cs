@@ -365,14 +365,14 @@ namespace Rhino.Runtime.Code.Text
     {
       int line = TextPosition.Start.LineNumber;
       int column = TextPosition.Start.ColumnNumber;
-      for (int current = 0; current < text.Length; current++)
+      for (int current = 0; current <= text.Length; current++)
       {
         if (current == index)
         {
           position = new TextPosition(line, column);
           return true;
         }
-        if (text[current] == '\n')
+        if (current < text.Length && text[current] == '\n')
         {
           line++;
           column = 1;
@@ -439,7 +439,7 @@ namespace Rhino.Runtime.Code.Text
       end = (end > text.Length) ? text.Length : end;
       startIndex = start;
       endIndex = end;
-      return true;
+      return start <= end;
     }
     public static bool TryGetCharacter(this string text, int index, out char character)
     {
