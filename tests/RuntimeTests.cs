@@ -27,8 +27,13 @@ public class RuntimeTests
       Assert.Equal(Path.Combine(dir, "logs"), RhinoCode.LogsDirectory);
       Assert.Equal(Path.Combine(dir, "stage"), RhinoCode.Stage.Directory);
 
+      var logged = new List<string>();
+      RhinoCode.Logger.MessageLogged += (l, e) => logged.Add(e.Message);
       RhinoCode.Logger.Info("runtime test line");
+      RhinoCode.Logger.Debug("below the level");
+      Assert.Equal(new[] { "runtime test line" }, logged);
       Assert.Contains("runtime test line", RhinoCode.Logger.Text);
+      Assert.DoesNotContain("below the level", RhinoCode.Logger.Text);
       Assert.Contains("runtime test line", File.ReadAllText(Assert.Single(Directory.GetFiles(RhinoCode.LogsDirectory))));
 
       var stage = RhinoCode.Stage.New();
