@@ -133,7 +133,7 @@ public class RuntimeTests
   [Fact]
   public async Task CancelledOrMissingProcessStops()
   {
-    using var cancel = new CancellationTokenSource(TimeSpan.FromMilliseconds(300));
+    using var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(1));
     var watch = Stopwatch.StartNew();
     var result = await RhinoCode.RunProcessAsync("sleep", "30", cancel.Token);
     Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10));
