@@ -1,3 +1,7 @@
+using Rhino.Runtime.Code.Editing;
+using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Execution.Debugging;
+using Rhino.Runtime.Code.Storage;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Platform;
 using Rhino.Runtime.Code.Registry;
@@ -17,17 +21,17 @@ public class RegistryTests
     public OtherPlatform(TestPlatform inner) => _inner = inner;
     public override PlatformIdentity Id => _inner.Id;
     public override IPlatformDocument ActiveDocument => null;
-    public override IEnumerable<Execution.CompileReference> References => _inner.References;
-    public override IEnumerable<Storage.IStorageExtensionFilter> ReferenceFilters => _inner.ReferenceFilters;
-    public override IEnumerable<Editing.EditorLibrary> EditorLibraries => _inner.EditorLibraries;
-    public override IEnumerable<Execution.IParamValueConverter> Converters => _inner.Converters;
-    public override IEnumerable<Execution.CompileGuard> GetCompileGuards(Execution.BuildKind buildKind) => _inner.GetCompileGuards(buildKind);
+    public override IEnumerable<CompileReference> References => _inner.References;
+    public override IEnumerable<IStorageExtensionFilter> ReferenceFilters => _inner.ReferenceFilters;
+    public override IEnumerable<EditorLibrary> EditorLibraries => _inner.EditorLibraries;
+    public override IEnumerable<IParamValueConverter> Converters => _inner.Converters;
+    public override IEnumerable<CompileGuard> GetCompileGuards(BuildKind buildKind) => _inner.GetCompileGuards(buildKind);
     public override bool TryGetAssemblyPath(string name, out string path) => _inner.TryGetAssemblyPath(name, out path);
     public override void Write(string text) { }
     public override void WriteError(string text) { }
     public override void Pause(PauseContext context) { }
     public override void Resume() { }
-    public override Execution.Debugging.IDebugControls CreateDebugControls() => null;
+    public override IDebugControls CreateDebugControls() => null;
   }
 
   static readonly TestPlatform s_v1 = new TestPlatform("registry", new Version(1, 2, 3));
