@@ -394,9 +394,9 @@ public class NuGetEnviron : Environ<NuGetPackage>
       }
 
       var pkgPath = GetPackagePath(environ, pkgId);
-      var nuspecFile = Path.Combine(pkgPath, reader.GetNuspecFile());
+      var nuspecFile = pathResolver.GetManifestFilePath(pkgId.Id, pkgId.Version);
 
-      return new NuGetPackage(pkgPath, new NuspecReader(nuspecFile));
+      return new NuGetPackage(Path.GetDirectoryName(pkgPath), new NuspecReader(nuspecFile));
     }
   }
 

@@ -30,9 +30,9 @@ public class NuGetPackage: Package
     : this(nuspecReader.GetId(), nuspecReader.GetVersion())
   {
     _name = Id.ToLower();
-    _path = Path.Combine(packagePath, NuGetVersion.ToString()).ToNormPath();
+    _path = Path.Combine(packagePath, NuGetVersion.ToNormalizedString().ToLower()).ToNormPath();
     _nupkgPath = Path
-      .Combine(_path, $"{_name}.{NuGetVersion}.nupkg")
+      .Combine(_path, $"{_name}.{NuGetVersion.ToNormalizedString().ToLower()}.nupkg")
       .ToNormPath();
 
     Title = nuspecReader.GetTitle();

@@ -213,6 +213,8 @@ public class PackageSpecifierByText : CodeSpecifierByText<PackageSpecifierResult
         {
           lineNumber++;
         }
+        else
+          break;
       }
     }
 
