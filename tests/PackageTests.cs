@@ -116,12 +116,17 @@ public class PackageTests
   }
 
   [Fact]
-  public void AssemblyLineWithMissingFileDoesNotResolve()
+  public void AssemblyLineResolvesOnlyWhenItsFileExists()
   {
-    var code = RhinoCode.CreateCode(Header + "#r \"missing-of-packages-tests.dll\"\n");
+    var library = typeof(RhinoCode).Assembly.Location;
+    var found = RhinoCode.CreateCode(Header + $"#r \"{library}\"\n");
+    var missing = RhinoCode.CreateCode(Header + "#r \"missing-of-packages-tests.dll\"\n");
 
-    Assert.False(Specify(code).TryResolveReferences(code, out var references, out var diagnosis));
+    Assert.True(RhinoCode.TryRestorePackages(found));
+    Assert.True(Specify(found).TryResolveReferences(found, out var references, out _));
+    Assert.Equal(library, Assert.Single(references).Path);
 
+    Assert.False(Specify(missing).TryResolveReferences(missing, out references, out var diagnosis));
     Assert.Null(references);
     var diagnostic = Assert.Single(diagnosis);
     Assert.Equal(("RCODE003", 2), (diagnostic.Id, diagnostic.Reference.Position.LineNumber));
@@ -146,7 +151,6 @@ public class PackageTests
     {
       var nupkg = BuildNupkg(root, "Packages.Tests.Local", "1.0");
       var environ = new NuGetEnviron(Path.Combine(root, "packages"), "packages-tests");
-      Directory.CreateDirectory(environ.Location);
 
       var package = environ.AddPackage(nupkg);
 
