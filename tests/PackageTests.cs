@@ -2,7 +2,6 @@ using System.IO.Compression;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Rhino.Runtime.Code.Environments;
-using Rhino.Runtime.Code.Execution;
 using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Packages;
