@@ -253,11 +253,11 @@ namespace Rhino.Runtime.Code.Execution
       {
         case ConvertPolicy.Convert:
         case ConvertPolicy.ConvertAndMarshByLanguage:
-          Convert();
+          Convert(policy);
           break;
 
         case ConvertPolicy.Marsh:
-          Marsh(language);
+          Marsh(policy, language);
           break;
 
         case ConvertPolicy.ConvertAndMarsh:
@@ -295,9 +295,11 @@ namespace Rhino.Runtime.Code.Execution
       }
     }
 
-    public void Convert()
+    public void Convert() => Convert(ConvertPolicy);
+
+    void Convert(ConvertPolicy policy)
     {
-      if (ConvertPolicy.HasFlag(ConvertPolicy.Convert))
+      if (policy.HasFlag(ConvertPolicy.Convert))
       {
         foreach (var pair in _values)
         {
@@ -306,12 +308,14 @@ namespace Rhino.Runtime.Code.Execution
       }
     }
 
-    public void Marsh(ILanguage language)
+    public void Marsh(ILanguage language) => Marsh(ConvertPolicy, language);
+
+    void Marsh(ConvertPolicy policy, ILanguage language)
     {
       if (language == null)
         throw new ParamConverterException("language can not be null when marshalling values");
 
-      if (ConvertPolicy.HasFlag(ConvertPolicy.Marsh))
+      if (policy.HasFlag(ConvertPolicy.Marsh))
       {
         foreach (var pair in _values)
         {

@@ -177,7 +177,7 @@ namespace Rhino.Runtime.Code.Execution
     {
       if (ExclusiveStreams)
       {
-        TryWriteLine(Environment.NewLine);
+        TryWriteLine();
       }
       else
       {
