@@ -10,6 +10,7 @@ using Rhino.Runtime.Code.Execution.Profiling;
 using Rhino.Runtime.Code.Inspection;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Platform;
+using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;
 
 namespace Rhino.Runtime.Code.Tests.Running;
@@ -356,5 +357,55 @@ public sealed class RunInspector : Inspector
   public override void InspectException(Code code, RunContext context, Exception ex)
   {
     lock (Seen) Seen.Add(("exception", code, context, ex));
+  }
+}
+
+// The caller's archive: one dictionary behind an IWriter and an IReader; a serializable value is
+// kept in an archive of its own.
+public class RunArchive : DispatchProxy
+{
+  Dictionary<string, object> _values;
+
+  public static (IWriter Writer, IReader Reader) Create()
+  {
+    var values = new Dictionary<string, object>();
+    var writer = DispatchProxy.Create<IWriter, RunArchive>();
+    var reader = DispatchProxy.Create<IReader, RunArchive>();
+    ((RunArchive)(object)writer)._values = values;
+    ((RunArchive)(object)reader)._values = values;
+    return (writer, reader);
+  }
+
+  protected override object Invoke(MethodInfo method, object[] args)
+  {
+    var name = (string)args[0];
+    if (method.Name.StartsWith("Write"))
+    {
+      if (args[1] is ISerializable serializable)
+      {
+        var (writer, reader) = Create();
+        serializable.Write(writer);
+        _values[name] = reader;
+      }
+      else
+        _values[name] = args[1];
+      return null;
+    }
+
+    var isTry = method.Name.StartsWith("Try");
+    var found = _values.TryGetValue(name, out var value);
+    if (found && value is IReader nested)
+    {
+      var type = isTry ? method.GetParameters()[1].ParameterType.GetElementType() : method.ReturnType;
+      var item = (ISerializable)Activator.CreateInstance(type, nonPublic: true);
+      item.Read(nested);
+      value = item;
+    }
+    if (isTry)
+    {
+      if (found) args[1] = value;
+      return found;
+    }
+    return found ? value : throw new KeyNotFoundException(name);
   }
 }

@@ -306,4 +306,21 @@ public class RunTests
 
     Assert.Equal("x" + Environment.NewLine + Environment.NewLine, Text(output));
   }
+
+  // job 17: a param's type round-trips through an archive, by primitive name and by assembly
+  [Theory]
+  [InlineData(typeof(int))]
+  [InlineData(typeof(Uri))]
+  public void ParamTypeRoundTrips(Type type)
+  {
+    var (writer, reader) = RunArchive.Create();
+    new Param("p", type, strict: false).Write(writer);
+
+    var param = new Param("other");
+    param.Read(reader);
+
+    Assert.Equal("p", param.Name);
+    Assert.Equal(type, param.ValueType.Type);
+    Assert.False(param.IsStrict);
+  }
 }
