@@ -25,13 +25,14 @@ public static class RunHost
   public static RunLanguage Language { get; } = new RunLanguage();
   public static RunPlatform Platform { get; } = new RunPlatform();
   public static RunInspector Inspector { get; } = new RunInspector();
+  public static IntFromTextConverter IntConverter { get; } = new IntFromTextConverter();
 
   static RunHost()
   {
     Host.Start();
     RhinoCode.Languages.Register(Language, Array.Empty<ILanguageSpecifier>());
     RhinoCode.Platforms.Register(Platform);
-    RhinoCode.ParamConverters.Register(new IntFromTextConverter());
+    RhinoCode.ParamConverters.Register(IntConverter);
     Rhino.Runtime.Code.Inspection.Inspector.Register(Inspector);
   }
 

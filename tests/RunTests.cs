@@ -74,6 +74,8 @@ public class RunTests
     var code = RunHost.Create("in a\nset b a + 1\nout b");
     var context = new RunContext();
     Assert.True(RhinoCode.ParamConverters.TryGetConverter(RunHost.IntConverterId, out var converter));
+    Assert.True(RhinoCode.ParamConverters.TryGetConverter(RunHost.IntConverter.Id, out var byIdentity));
+    Assert.Same(converter, byIdentity);
     context.Inputs.ConvertPolicy = ConvertPolicy.ConvertAndMarsh;
     context.Outputs.ConvertPolicy = ConvertPolicy.ConvertAndMarsh;
     context.Inputs.Set("a", "41");

@@ -169,16 +169,13 @@ namespace Rhino.Runtime.Code.Execution
     {
       converter = null;
 
-      foreach (var platform in RhinoCode.Platforms.Query())
+      foreach (var item in Query())
       {
-        foreach (var item in platform.Converters)
-        {
-          if (item.Id != id)
-            continue;
+        if (item.Id != id)
+          continue;
 
-          converter = item;
-          return true;
-        }
+        converter = item;
+        return true;
       }
 
       return false;
