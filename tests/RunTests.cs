@@ -42,10 +42,11 @@ public class RunTests
   {
     var marker = "async-" + Guid.NewGuid().ToString("N");
     var code = RunHost.Create($"print {marker}");
+    var thread = Environment.CurrentManagedThreadId;
 
     await RhinoCode.RunScriptAsync(code);
 
-    Assert.NotEqual(Environment.CurrentManagedThreadId, code.ExecThreadId);
+    Assert.NotEqual(thread, code.ExecThreadId);
     Assert.Contains(marker + Environment.NewLine, RunHost.Platform.Output);
   }
 
@@ -56,8 +57,9 @@ public class RunTests
     var asyncCode = RunHost.Create("# async: true\nin a\nout a");
     var context = new RunContext();
     context.Inputs.Set("a", "x");
+    var thread = Environment.CurrentManagedThreadId;
     await RhinoCode.RunScriptAsyncMaybe(asyncCode, context);
-    Assert.NotEqual(Environment.CurrentManagedThreadId, asyncCode.ExecThreadId);
+    Assert.NotEqual(thread, asyncCode.ExecThreadId);
     Assert.Equal("x", context.Outputs.Get("a"));
 
     var syncCode = RunHost.Create("# async: false\nset a 1");
@@ -238,6 +240,29 @@ public class RunTests
     Assert.Equal(1, data.GetRunCount());
     Assert.Equal(context.Id, data.GetLastContext());
     Assert.False(data.Recording);
+  }
+
+  // a context runs a code once at a time, a code runs once at a time on a thread, a context needs an id
+  [Fact]
+  public void RunGroupRules()
+  {
+    var code = RunHost.Create("set a 1\nset b 2\nout b");
+    var context = new DebugContext();
+    Exception sameContext = null, otherContext = null;
+    var controls = new RunDebugControls(c =>
+    {
+      sameContext = Record.Exception(() => RhinoCode.RunScript(code, context));
+      otherContext = Record.Exception(() => RhinoCode.RunScript(code, new RunContext()));
+    });
+    controls.Breakpoints.Add(new CodeReferenceBreakpoint(code.TraceUri, 3));
+    code.DebugControls = controls;
+
+    RhinoCode.RunScript(code, context);
+
+    Assert.IsType<RunGroupExistsException>(sameContext);
+    Assert.IsType<ExclusiveContextException>(otherContext);
+    Assert.Equal(2L, context.Outputs.Get("b"));
+    Assert.Throws<BadRunGroupNameException>(() => RhinoCode.RunScript(code, new RunContext(ContextIdentity.Empty)));
   }
 
   // a plain-text code can't run and is refused
