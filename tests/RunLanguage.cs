@@ -325,13 +325,15 @@ public sealed class RunProfiler : Profiler
   public RunProfiler(RunProfilerData data) : base(data) { }
 }
 
-// The one inspector of the process: records what it sees; runs of codes in Deny are refused.
+// The one inspector of the process: records what it sees; runs of codes in Deny are refused, and so
+// are packages whose id starts with Tests.Running.Refused (any other package passes unchanged).
 public sealed class RunInspector : Inspector
 {
   public RunInspector() : base(new InspectorIdentity("tests.running.inspector")) { }
 
   public List<(string Event, Code Code, RunContext Context, Exception Error)> Seen { get; } = new();
   public HashSet<Guid> Deny { get; } = new HashSet<Guid>();
+  public List<PackageSpec> Packages { get; } = new List<PackageSpec>();
 
   public IEnumerable<string> EventsOf(Code code)
   {
@@ -340,8 +342,9 @@ public sealed class RunInspector : Inspector
 
   public override bool InspectPackage(PackageSpec spec, out PackageSpec overrideSpec)
   {
+    lock (Packages) Packages.Add(spec);
     overrideSpec = spec;
-    return true;
+    return !spec.Id.StartsWith("Tests.Running.Refused");
   }
 
   public override bool InspectBefore(Code code, RunContext context)

@@ -1,5 +1,6 @@
 using Xunit;
 using System.Text;
+using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Execution.Debugging;
 using Rhino.Runtime.Code.Execution.Profiling;
@@ -124,6 +125,21 @@ public class RunTests
     RhinoCode.RunScript(denied, deniedContext);
     Assert.Empty(denied.ExecutedLines);
     Assert.False(deniedContext.Outputs.Contains("a"));
+  }
+
+  // job 18: the inspector sees the packages a restore asks for, and a package it refuses is not installed
+  [Fact]
+  public void InspectorSeesPackageRestore()
+  {
+    var code = RunHost.Create("#r \"nuget: Tests.Running.Refused, 1.0.0\"\nset a 1");
+    IEnumerable<IPackage> restored = null;
+    code.PackagesRestored += (_, args) => restored = args.Packages;
+
+    Assert.True(RhinoCode.TryRestorePackages(code));
+
+    lock (RunHost.Inspector.Packages)
+      Assert.Contains(RunHost.Inspector.Packages, p => p.Id == "Tests.Running.Refused");
+    Assert.Empty(restored);
   }
 
   // job 7: a breakpoint pauses on its line, step over / in / out and continue move as NextStep decides,
