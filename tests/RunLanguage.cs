@@ -1,4 +1,3 @@
-using Xunit;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -12,6 +11,7 @@ using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Platform;
 using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;
+using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Running;
 

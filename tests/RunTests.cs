@@ -1,9 +1,9 @@
-using Xunit;
 using System.Text;
 using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Execution.Debugging;
 using Rhino.Runtime.Code.Execution.Profiling;
+using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Running;
 
