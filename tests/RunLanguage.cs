@@ -197,7 +197,7 @@ public sealed class RunCode : Code
 }
 
 // The language runtime: numbers are longs inside the language, ints outside.
-public sealed class RunRuntime : Languages.Runtime
+public sealed class RunRuntime : Rhino.Runtime.Code.Languages.Runtime
 {
   public override CultureInfo CurrentCulture { get; set; } = CultureInfo.InvariantCulture;
   public override bool CanMarsh => true;
