@@ -1,0 +1,96 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Storage;
+using Rhino.Runtime.Code.Storage.Local;
+using Rhino.Runtime.Code.Storage.Remote;
+using Xunit;
+
+namespace Rhino.Runtime.Code.Tests.Storage;
+
+[Collection("host")]
+public sealed class StorageTests : IDisposable
+{
+  readonly string _dir;
+
+  public StorageTests()
+  {
+    Host.Start();
+    if (!RhinoCode.StorageSites.OfType<ConsoleFileStorageSite>().Any())
+      RhinoCode.StorageSites.Register(new ConsoleFileStorageSite());
+    if (!RhinoCode.StorageSites.OfType<ConsoleHttpStorageSite>().Any())
+      RhinoCode.StorageSites.Register(new ConsoleHttpStorageSite(new Platform.Host("rhinocode-storage-tests")));
+
+    _dir = Path.Combine(Path.GetTempPath(), "rhinocode-storage-" + Guid.NewGuid().ToString("N"));
+    Directory.CreateDirectory(_dir);
+  }
+
+  public void Dispose()
+  {
+    try { Directory.Delete(_dir, true); } catch { }
+  }
+
+  string WriteFile(string name, string text)
+  {
+    var path = Path.Combine(_dir, name);
+    Directory.CreateDirectory(Path.GetDirectoryName(path));
+    File.WriteAllText(path, text);
+    return path;
+  }
+
+  static bool WaitFor(Func<bool> condition)
+  {
+    var until = DateTime.UtcNow.AddSeconds(5);
+    while (!condition())
+    {
+      if (DateTime.UtcNow > until)
+        return false;
+      Thread.Sleep(20);
+    }
+    return true;
+  }
+
+  static string Text(StorageState state) => state.Data.GetCharacters();
+
+  // job 10: a local file read, written, restored and watched through the registered file site
+  [Fact]
+  public void LocalFileLoadsStoresRestoresAndReportsDiskChanges()
+  {
+    var path = WriteFile("one.txt", "first");
+
+    var storage = new Uri(path).GetStorage();
+
+    Assert.IsType<FileStorage>(storage);
+    var first = storage.Load();
+    Assert.Equal("first", Text(first));
+    storage.Store(new StorageCharData("second"));
+    Assert.Equal("second", File.ReadAllText(path));
+    Assert.Equal(2, storage.States.Count());
+
+    storage.Restore(first);
+    Assert.Equal("first", File.ReadAllText(path));
+
+    var kinds = new List<StorageChangeKind>();
+    storage.Changed += (s, e) => { lock (kinds) kinds.Add(((StorageChangedEventArgs)e).Kind); };
+    storage.Events = true;
+    bool Saw(StorageChangeKind kind) { lock (kinds) return kinds.Contains(kind); }
+
+    File.WriteAllText(path, "changed on disk");
+    Assert.True(WaitFor(() => Saw(StorageChangeKind.Changed)));
+    Assert.True(storage.IsExpired);
+    Assert.Equal("changed on disk", Text(storage.Load()));
+
+    File.Delete(path);
+    Assert.True(WaitFor(() => Saw(StorageChangeKind.Deleted)));
+    Assert.True(storage.IsDeleted);
+
+    File.WriteAllText(path, "back again");
+    Assert.True(WaitFor(() => !storage.IsDeleted));
+    var renamed = Path.Combine(_dir, "renamed.txt");
+    File.Move(path, renamed);
+    Assert.True(WaitFor(() => Saw(StorageChangeKind.Renamed)));
+    Assert.Equal(new Uri(renamed), storage.Uri);
+    storage.Dispose();
+  }
+}
