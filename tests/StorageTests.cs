@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Storage;
 using Rhino.Runtime.Code.Storage.Local;
@@ -92,5 +93,71 @@ public sealed class StorageTests : IDisposable
     Assert.True(WaitFor(() => Saw(StorageChangeKind.Renamed)));
     Assert.Equal(new Uri(renamed), storage.Uri);
     storage.Dispose();
+  }
+
+  static string[] Titles(ILibrary library) => library.GetCodes().Select(c => c.Title).OrderBy(t => t).ToArray();
+
+  // job 10: a local folder opened eagerly as a mutable library that follows the disk
+  [Fact]
+  public void FolderOpensAsMutableLibraryAndFollowsTheDisk()
+  {
+    WriteFile("a.txt", "a");
+    WriteFile("sub/b.txt", "b");
+
+    Assert.True(RhinoCode.StorageSites.TryQuerySites(new Uri(_dir), LanguageSpec.Any, out IStorageSiteLibrary queried));
+
+    var library = Assert.IsType<StorageSiteMutableDirectoryLibrary>(queried);
+    Assert.Equal(new[] { "a.txt", "b.txt" }, Titles(library));
+    var changes = 0;
+    library.Changed += _ => Interlocked.Increment(ref changes);
+    library.Events = true;
+
+    Assert.True(library.Add(new SourceCode("added", new Uri("c.txt", UriKind.Relative))));
+    Assert.Equal("added", File.ReadAllText(Path.Combine(_dir, "c.txt")));
+    Assert.True(WaitFor(() => Titles(library).Contains("c.txt")));
+    Assert.True(library.Move(new Uri("c.txt", UriKind.Relative), new Uri("d.txt", UriKind.Relative)));
+    Assert.True(WaitFor(() => Titles(library).SequenceEqual(new[] { "a.txt", "b.txt", "d.txt" })));
+    Assert.True(library.Remove(new Uri("d.txt", UriKind.Relative)));
+    Assert.False(File.Exists(Path.Combine(_dir, "d.txt")));
+
+    var seen = Volatile.Read(ref changes);
+    WriteFile("e.txt", "made on disk");
+    Assert.True(WaitFor(() => Volatile.Read(ref changes) > seen));
+    Assert.Equal(new[] { "a.txt", "b.txt", "e.txt" }, Titles(library));
+    library.Events = false;
+  }
+
+  // job 10: a local folder opened lazily, expanded and reduced one path at a time
+  [Fact]
+  public void FolderOpensAsFastLibraryThatExpandsAndReduces()
+  {
+    WriteFile("a.txt", "a");
+    WriteFile("sub/b.txt", "b");
+
+    var library = Assert.IsType<StorageSiteMutableFastDirectoryLibrary>(
+      RhinoCode.StorageSites.OfUri(new Uri(_dir)).First().QueryFast(new Uri(_dir), LanguageSpec.Any));
+    var root = new LibraryPath(StorageExtensions.EmptyUri);
+    var sub = new LibraryPath(new Uri("sub/", UriKind.Relative));
+
+    Assert.Empty(library.GetCodes());
+    library.Expand(root);
+    Assert.Equal(new[] { "a.txt" }, Titles(library));
+    Assert.False(library.IsExpanded(sub));
+    library.Expand(sub);
+    Assert.True(library.IsExpanded(sub));
+    Assert.Equal(new[] { "a.txt", "b.txt" }, Titles(library));
+    library.Reduce(sub);
+    Assert.Equal(new[] { "a.txt" }, Titles(library));
+
+    var changes = 0;
+    library.Changed += _ => Interlocked.Increment(ref changes);
+    library.Events = true;
+    library.Expand(sub);
+    WriteFile("sub/c.txt", "made on disk");
+    Assert.True(WaitFor(() => Volatile.Read(ref changes) > 0));
+    library.Expand(root);
+    library.Expand(sub);
+    Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, Titles(library));
+    library.Events = false;
   }
 }

@@ -50,7 +50,7 @@ namespace Rhino.Runtime.Code.Storage.Local
       }
       UpdatePath(path, filter);
 
-      _watcher.Watch(path.Uri);
+      _watcher?.Watch(path.Uri);
     }
 
     protected override void SafeReduce(TPath path)
@@ -60,7 +60,7 @@ namespace Rhino.Runtime.Code.Storage.Local
         ClearBasePath();
         return;
       }
-      _watcher.Unwatch(path.Uri);
+      _watcher?.Unwatch(path.Uri);
 
       ClearPath(path);
     }
