@@ -160,4 +160,42 @@ public sealed class StorageTests : IDisposable
     Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, Titles(library));
     library.Events = false;
   }
+
+  // job 5: a code stored to a file and loaded back, restored to an earlier state, staged and unstaged
+  [Fact]
+  public void CodeStoresLoadsRestoresAndStages()
+  {
+    var path = WriteFile("code.txt", "first");
+    var code = RhinoCode.CreateCode(new Uri(path));
+    Assert.Equal("first", (string)code.Text);
+    Assert.Equal(StorageStatus.Current, code.StoredStatus);
+    var first = code.Storage.LastState;
+
+    code.Text.Set("second");
+    Assert.Equal(StorageStatus.Expired, code.StoredStatus);
+    code.Store();
+    Assert.Equal("second", File.ReadAllText(path));
+    Assert.Equal(StorageStatus.Current, code.StoredStatus);
+
+    code.Restore(first);
+    Assert.Equal("first", (string)code.Text);
+    Assert.Equal("first", File.ReadAllText(path));
+
+    var copy = new Uri(Path.Combine(_dir, "copy.txt"));
+    code.Store(copy.GetStorage());
+    Assert.Equal(copy, code.Uri);
+    Assert.Equal("first", (string)RhinoCode.CreateCode(copy).Text);
+
+    code.Stage();
+    Assert.Equal(Path.GetFullPath(RhinoCode.Stage.Directory), Path.GetDirectoryName(code.StageStorage.Uri.ToPath()));
+    Assert.Equal(StageStatus.Current, code.StoredStageStatus);
+    code.Text.Set("edited");
+    Assert.Equal(StageStatus.Expired, code.StoredStageStatus);
+    code.UnStage();
+    Assert.Equal("first", (string)code.Text);
+
+    var other = RhinoCode.CreateCode(new Uri(WriteFile("other.txt", "other")));
+    other.UnStage(code.StageStorage.Uri);
+    Assert.Equal("first", (string)other.Text);
+  }
 }
