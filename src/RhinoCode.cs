@@ -25,6 +25,7 @@ namespace Rhino.Runtime.Code
   public static partial class RhinoCode
   {
     private const string RHINOCODE_BLOCK_INTERNET_ENV_VAR = "RHINOCODE_BLOCK_INTERNET";
+    private const string RHINOCODE_WEB_PROBE_URL_ENV_VAR = "RHINOCODE_WEB_PROBE_URL";
 
     /// <summary>
     /// Gets the base storage URI (rhinocode:///).
@@ -512,11 +513,13 @@ namespace Rhino.Runtime.Code
     /// <summary>
     /// Indicate whether or not the host machine has internet connectivity.
     /// </summary>
-    public static bool IsWebConnected(string url = "https://www.google.com")
+    public static bool IsWebConnected(string url = null)
     {
+      if (!CanAccessInternet)
+        return false;
       try
       {
-        var request = (HttpWebRequest)WebRequest.Create(url);
+        var request = (HttpWebRequest)WebRequest.Create(url ?? WebProbeUrl);
         request.KeepAlive = false;
         request.Timeout = 1000;
         using (var response = (HttpWebResponse)request.GetResponse())
@@ -533,11 +536,13 @@ namespace Rhino.Runtime.Code
     /// <summary>
     /// Indicate whether or not the host machine has internet connectivity.
     /// </summary>
-    public static async Task<bool> IsWebConnectedAsync(string url = "https://www.google.com")
+    public static async Task<bool> IsWebConnectedAsync(string url = null)
     {
+      if (!CanAccessInternet)
+        return false;
       try
       {
-        var request = (HttpWebRequest)WebRequest.Create(url);
+        var request = (HttpWebRequest)WebRequest.Create(url ?? WebProbeUrl);
         request.KeepAlive = false;
         request.Timeout = 1000;
         using (var response = (HttpWebResponse)await request.GetResponseAsync())
@@ -550,6 +555,13 @@ namespace Rhino.Runtime.Code
       catch { }
       return false;
     }
+
+    /// <summary>
+    /// Gets the address probed for connectivity (RHINOCODE_WEB_PROBE_URL, or the default).
+    /// </summary>
+    private static string WebProbeUrl =>
+      Environment.GetEnvironmentVariable(RHINOCODE_WEB_PROBE_URL_ENV_VAR) is string url && !string.IsNullOrWhiteSpace(url)
+        ? url : "https://www.google.com";
 
     private static bool IsInternetBlocked()
     {

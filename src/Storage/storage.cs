@@ -69,8 +69,8 @@ namespace Rhino.Runtime.Code.Storage
       {
         lock (m_ioLock)
         {
-          LastState = new StorageState(Uri, data, StorageEvent.Store);
           StoreData(data);
+          LastState = new StorageState(Uri, data, StorageEvent.Store);
           RegisterState(LastState);
           IsExpired = false;
         }

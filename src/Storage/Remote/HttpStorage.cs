@@ -49,14 +49,14 @@ namespace Rhino.Runtime.Code.Storage.Remote
         }
         protected override StorageData LoadData()
         {
-            if (!RhinoCode.IsWebConnected("https://www.google.com"))
+            if (!RhinoCode.IsWebConnected())
             {
                 throw new StorageException($"Error fetching {Uri}");
             }
 
             try
             {
-                return new StorageData(SendRequest(Host, HttpMethod.Get, Uri).Content.ReadAsByteArrayAsync().Result);
+                return new StorageData(SendRequest(Host, HttpMethod.Get, Uri).EnsureSuccessStatusCode().Content.ReadAsByteArrayAsync().Result);
             }
             catch (Exception e)
             {
