@@ -198,4 +198,52 @@ public sealed class StorageTests : IDisposable
     other.UnStage(code.StageStorage.Uri);
     Assert.Equal("first", (string)other.Text);
   }
+
+  [Fact]
+  public void FileDeletedUnderAStorageFailsToLoad()
+  {
+    var path = WriteFile("gone.txt", "here");
+    var code = RhinoCode.CreateCode(new Uri(path));
+    code.Storage.Events = true;
+
+    File.Delete(path);
+
+    Assert.True(WaitFor(() => code.Storage.IsDeleted));
+    Assert.Equal(StorageStatus.Expired, code.StoredStatus);
+    Assert.Throws<StorageException>(() => code.Storage.Load());
+    Assert.False(code.TryLoad());
+    Assert.Equal("here", (string)code.Text);
+    code.Storage.Dispose();
+  }
+
+  [Fact]
+  public void ReadOnlyFileRefusesAStore()
+  {
+    var path = WriteFile("locked.txt", "locked");
+    File.SetAttributes(path, FileAttributes.ReadOnly);
+    var code = RhinoCode.CreateCode(new Uri(path));
+
+    code.Text.Set("changed");
+
+    Assert.True(code.Storage.IsReadOnly);
+    Assert.Throws<ReadOnlyStorageException>(() => code.Store());
+    Assert.False(code.TryStore());
+    Assert.Equal("locked", File.ReadAllText(path));
+  }
+
+  [Fact]
+  public void MoveOntoAnExistingEntryIsRefused()
+  {
+    WriteFile("a.txt", "a");
+    WriteFile("b.txt", "b");
+    var library = new StorageSiteMutableDirectoryLibrary(new Uri(_dir));
+
+    Assert.Throws<IOException>(() => library.Move(new Uri("a.txt", UriKind.Relative), new Uri("b.txt", UriKind.Relative)));
+    Assert.Throws<IOException>(() => RhinoCode.StorageSites.OfUri(new Uri(_dir)).First()
+      .Move(new Uri(Path.Combine(_dir, "a.txt")), new Uri(Path.Combine(_dir, "b.txt"))));
+    Assert.Equal("a", File.ReadAllText(Path.Combine(_dir, "a.txt")));
+    Assert.Equal("b", File.ReadAllText(Path.Combine(_dir, "b.txt")));
+    Assert.False(library.Add(new SourceCode("again", new Uri("a.txt", UriKind.Relative))));
+    Assert.Equal("a", File.ReadAllText(Path.Combine(_dir, "a.txt")));
+  }
 }
