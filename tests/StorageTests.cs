@@ -1,11 +1,7 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Storage;
 using Rhino.Runtime.Code.Storage.Local;
-using Rhino.Runtime.Code.Storage.Remote;
 using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Storage;
@@ -20,8 +16,6 @@ public sealed class StorageTests : IDisposable
     Host.Start();
     if (!RhinoCode.StorageSites.OfType<ConsoleFileStorageSite>().Any())
       RhinoCode.StorageSites.Register(new ConsoleFileStorageSite());
-    if (!RhinoCode.StorageSites.OfType<ConsoleHttpStorageSite>().Any())
-      RhinoCode.StorageSites.Register(new ConsoleHttpStorageSite(new Platform.Host("rhinocode-storage-tests")));
 
     _dir = Path.Combine(Path.GetTempPath(), "rhinocode-storage-" + Guid.NewGuid().ToString("N"));
     Directory.CreateDirectory(_dir);
@@ -134,8 +128,9 @@ public sealed class StorageTests : IDisposable
     WriteFile("a.txt", "a");
     WriteFile("sub/b.txt", "b");
 
-    var library = Assert.IsType<StorageSiteMutableFastDirectoryLibrary>(
-      RhinoCode.StorageSites.OfUri(new Uri(_dir)).First().QueryFast(new Uri(_dir), LanguageSpec.Any));
+    Assert.True(RhinoCode.StorageSites.TryQuerySites(new Uri(_dir), LanguageSpec.Any, out IStorageSiteFastLibrary queried));
+
+    var library = Assert.IsType<StorageSiteMutableFastDirectoryLibrary>(queried);
     var root = new LibraryPath(StorageExtensions.EmptyUri);
     var sub = new LibraryPath(new Uri("sub/", UriKind.Relative));
 
