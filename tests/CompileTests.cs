@@ -1,0 +1,132 @@
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.Loader;
+using Rhino.Runtime.Code.Diagnostics;
+using Rhino.Runtime.Code.Environments;
+using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Execution.Roslyn;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Languages.Roslyn;
+using Rhino.Runtime.Code.Storage;
+using Rhino.Runtime.Code.Storage.Local;
+using Xunit;
+
+namespace Rhino.Runtime.Code.Tests.Compiling;
+
+// The caller's part of job 12: the smallest C# language, its runtime (the references a library
+// compiles against) and the two library classes it creates.
+sealed class CompileCode : Code
+{
+  public CompileCode(ILanguage language) : base(language) { }
+
+  protected override void BeginStreams(RunContext context) { }
+  protected override void EndStreams(ResetStreamPolicy resetPolicy) { }
+  protected override void BeginTrace(IExecTracer tracer) { }
+  protected override void EndTrace() { }
+
+  public override bool CanCompile => false;
+  protected override void Compile(BuildContext context) { }
+  public override bool IsCached() => false;
+  public override bool IsCached(BuildContext context) => false;
+  public override void ExpireCache() { }
+
+  public override bool CanRun => false;
+  public override bool CanDebug => false;
+  public override bool CanProfile => false;
+  protected override void Execute(RunContext context) { }
+}
+
+sealed class CompileRuntime : RoslynRuntime
+{
+  public CompileRuntime()
+  {
+    References.Add(typeof(object).Assembly);
+    References.Add(Assembly.Load("System.Runtime"));
+    References.Add(typeof(SourceIdentityAttribute).Assembly);
+  }
+
+  public override CultureInfo CurrentCulture { get; set; } = CultureInfo.InvariantCulture;
+  public override string AddPackage(RuntimePackage package) => throw new NotSupportedException();
+  public override IEnumerable<Assembly> GetGeneratedAssemblies() => Array.Empty<Assembly>();
+}
+
+sealed class CompileSourceLibrary : CSharpSourceLibrary
+{
+  public CompileSourceLibrary(LanguageSpec spec, string name) : base(spec, name) { }
+  public CompileSourceLibrary(LanguageSpec spec, ILanguageLibrary library) : base(spec, library) { }
+}
+
+sealed class CompileFolderLibrary : CSharpLibrary
+{
+  public CompileFolderLibrary(LanguageSpec spec, Uri uri) : base(spec, uri) { }
+  public override LanguageSourceLibrary CreateSourceLibrary() => new CompileSourceLibrary(LanguageSpec, this);
+}
+
+sealed class CompileLanguage : Language<CompileCode>
+{
+  readonly CompileRuntime _runtime = new CompileRuntime();
+
+  public override LanguageIdentity Id { get; } = new("Compile Tests C#", "tests.compile.csharp", new Version(1, 0));
+  public override IEnumerable<IStorageFilter> StorageFilters { get; } = StorageExtensionLanguageSpecifier.CSharpSpecifiers;
+  public override IRuntime Runtime => _runtime;
+
+  public override CompileCode CreateCode() => new CompileCode(this);
+  public override LanguageLibrary CreateLibrary(Uri uri) => new CompileFolderLibrary(Id, uri);
+  public override LanguageSourceLibrary CreateLibrary(string name) => new CompileSourceLibrary(Id, name);
+}
+
+[Collection("host")]
+public class CompileTests
+{
+  static readonly CompileLanguage s_language = new();
+
+  static CompileTests()
+  {
+    RhinoCode.Languages.Register(s_language, StorageExtensionLanguageSpecifier.CSharpSpecifiers);
+    RhinoCode.StorageSites.Register(new ConsoleFileStorageSite());
+  }
+
+  public CompileTests() => Host.Start();
+
+  static string NewFolder()
+  {
+    var folder = Path.Combine(Host.Directory, "compile-tests", Path.GetRandomFileName());
+    Directory.CreateDirectory(folder);
+    return folder;
+  }
+
+  static CSharpSourceLibrary SourceLibrary(params (string name, string text)[] files)
+  {
+    var folder = NewFolder();
+    var library = (CSharpSourceLibrary)s_language.CreateLibrary("lib" + Path.GetFileName(folder).Replace(".", ""));
+    foreach (var (name, text) in files)
+      library.Add(new SourceCode(s_language.Id, text, new Uri(Path.Combine(folder, name))));
+    return library;
+  }
+
+  static object Call(CompileReference reference, string type, string method)
+  {
+    Assert.True(reference.TryLoad(out var assembly));
+    return assembly!.GetType(type)!.GetMethod(method)!.Invoke(null, null)!;
+  }
+
+  const string A = "namespace T { public static class A { public static int Value() => B.Twice(21); } }";
+  const string B = "namespace T { static class B { public static int Twice(int x) => x * 2; } }";
+
+  [Fact]
+  public void SourceLibraryOfTwoFilesBuildsLoadsAndRuns()
+  {
+    var library = SourceLibrary(("A.cs", A), ("B.cs", B));
+
+    Assert.True(library.TryCompile(new LibraryBuildContext(), out var reference, out var diagnosis), diagnosis?.ToString());
+
+    Assert.Equal(42, Call(reference, "T.A", "Value"));
+    Assert.True(reference.TryLoad(out var assembly));
+    Assert.True(SourceIdentityAttribute.TryGetSourceId(assembly!, out var sourceId));
+    Assert.NotEqual(Guid.Empty, sourceId);
+    Assert.Equal(sourceId.ToString(), assembly!.GetCustomAttribute<System.Runtime.InteropServices.GuidAttribute>()!.Value);
+    Assert.True(SourceNameAttribute.TryGetSourceName(assembly, out var name));
+    Assert.Equal(library.Name, name);
+    Assert.StartsWith(library.Name + "_", assembly.GetCustomAttribute<AssemblyTitleAttribute>()!.Title);
+  }
+}
