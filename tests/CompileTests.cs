@@ -129,4 +129,25 @@ public class CompileTests
     Assert.Equal(library.Name, name);
     Assert.StartsWith(library.Name + "_", assembly.GetCustomAttribute<AssemblyTitleAttribute>()!.Title);
   }
+
+  [Fact]
+  public void FolderLibraryBuildsAndSecondBuildComesFromCache()
+  {
+    var folder = NewFolder();
+    File.WriteAllText(Path.Combine(folder, "A.cs"), A);
+    File.WriteAllText(Path.Combine(folder, "B.cs"), B);
+    var library = s_language.CreateLibrary(new Uri(folder));
+    var context = new LibraryBuildContext();
+
+    Assert.True(library.TryBuild(context, out var first, out var diagnosis), diagnosis?.ToString());
+    Assert.Equal(42, Call(first, "T.A", "Value"));
+
+    Assert.True(library.TryBuild(new LibraryBuildContext(), out var second, out _));
+    Assert.Same(first, second);
+
+    File.WriteAllText(Path.Combine(folder, "B.cs"), B.Replace("x * 2", "x * 3"));
+    File.SetLastWriteTime(Path.Combine(folder, "B.cs"), DateTime.Now.AddMinutes(1));
+    Assert.True(library.TryBuild(new LibraryBuildContext(), out var third, out diagnosis), diagnosis?.ToString());
+    Assert.Equal(63, Call(third, "T.A", "Value"));
+  }
 }
