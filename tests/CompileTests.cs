@@ -150,4 +150,41 @@ public class CompileTests
     Assert.True(library.TryBuild(new LibraryBuildContext(), out var third, out diagnosis), diagnosis?.ToString());
     Assert.Equal(63, Call(third, "T.A", "Value"));
   }
+
+  [Fact]
+  public void SourceWithErrorFailsWithDiagnosticAtFileAndLine()
+  {
+    var library = SourceLibrary(("A.cs", A), ("B.cs", "namespace T {\n  static class B {\n    public static int Twice(int x) => y * 2;\n  }\n}"));
+
+    Assert.False(library.TryCompile(new LibraryBuildContext(), out var reference, out var diagnosis));
+
+    Assert.Null(reference);
+    var error = Assert.Single(diagnosis, d => d.Severity == DiagnosticSeverity.Error);
+    Assert.Equal("CS0103", error.Id);
+    Assert.Equal("B.cs", Path.GetFileName(error.Reference.Uri.LocalPath));
+    Assert.Equal(3, error.Reference.Position.LineNumber);
+    Assert.Equal(39, error.Reference.Position.ColumnNumber);
+  }
+
+  static CompileReference[] CoreReferences() => new CompileReference[] { typeof(object).Assembly, Assembly.Load("System.Runtime"), Assembly.Load("Microsoft.VisualBasic.Core") };
+
+  [Fact]
+  public void VisualBasicCompilesLoadsAndRunsAndReportsErrors()
+  {
+    var good = new CompileSource("Public Module M\n  Public Function Twice(x As Integer) As Integer\n    Return x * 2\n  End Function\nEnd Module", "M.vb");
+    var request = new VBCompileRequest(new BuildOptions(), "vb" + Guid.NewGuid().ToString("N"), new[] { good }, CoreReferences());
+
+    Assert.True(VBCompiler.TryCompile(request, out var stream, out var diagnosis), diagnosis.ToString());
+    var assembly = AssemblyLoadContext.Default.LoadFromStream(stream);
+    Assert.Equal(42, assembly.GetType("M")!.GetMethod("Twice")!.Invoke(null, new object[] { 21 }));
+
+    var bad = new CompileSource(good.Text.Replace("x * 2", "y * 2"), "M.vb");
+    request = new VBCompileRequest(new BuildOptions(), "vb" + Guid.NewGuid().ToString("N"), new[] { bad }, CoreReferences());
+
+    Assert.False(VBCompiler.TryCompile(request, out _, out diagnosis));
+    var error = Assert.Single(diagnosis, d => d.Severity == DiagnosticSeverity.Error);
+    Assert.Equal("BC30451", error.Id);
+    Assert.Equal("M.vb", Path.GetFileName(error.Reference.Uri.LocalPath));
+    Assert.Equal(3, error.Reference.Position.LineNumber);
+  }
 }

@@ -29,7 +29,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
 
       var emitOptions = new EmitOptions();
 
-      using (var dllStream = new MemoryStream())
+      var dllStream = new MemoryStream();
       using (var pdbStream = new MemoryStream())    
       {
         var resources = cr.Resources
