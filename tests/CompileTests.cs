@@ -83,7 +83,7 @@ public class CompileTests
   static CompileTests()
   {
     RhinoCode.Languages.Register(s_language, StorageExtensionLanguageSpecifier.CSharpSpecifiers);
-    RhinoCode.StorageSites.Register(new ConsoleFileStorageSite());
+    RhinoCode.StorageSites.TryRegister(new ConsoleFileStorageSite());
   }
 
   public CompileTests() => Host.Start();
@@ -186,5 +186,51 @@ public class CompileTests
     Assert.Equal("BC30451", error.Id);
     Assert.Equal("M.vb", Path.GetFileName(error.Reference.Uri.LocalPath));
     Assert.Equal(3, error.Reference.Position.LineNumber);
+  }
+
+  [Fact]
+  public void CompileGuardsReachTheSource()
+  {
+    var library = SourceLibrary(("G.cs", "namespace T { public static class G { public static string Value() {\n  var s = \"\";\n#if LIBRARY\n  s += \"library \";\n#endif\n#if TESTS_COMPILE\n  s += \"custom\";\n#endif\n  return s; } } }"));
+    var context = new LibraryBuildContext();
+    context.CompileGuards.Add("TESTS_COMPILE");
+
+    Assert.True(library.TryCompile(context, out var reference, out var diagnosis), diagnosis?.ToString());
+    Assert.Equal("library custom", Call(reference, "T.G", "Value"));
+
+    var options = new BuildOptions();
+    options.CompileGuards.Add("TESTS_COMPILE");
+    var vb = new CompileSource("Public Module G\n  Public Function Value() As Integer\n#If TESTS_COMPILE Then\n    Return 1\n#Else\n    Return 0\n#End If\n  End Function\nEnd Module", "G.vb");
+    Assert.True(VBCompiler.TryCompile(new VBCompileRequest(options, "vb" + Guid.NewGuid().ToString("N"), new[] { vb }, CoreReferences()), out var stream, out diagnosis), diagnosis.ToString());
+    Assert.Equal(1, AssemblyLoadContext.Default.LoadFromStream(stream).GetType("G")!.GetMethod("Value")!.Invoke(null, null));
+  }
+
+  [Fact]
+  public void DebugAndReleaseBuildKindsBuildApart()
+  {
+    var library = SourceLibrary(("K.cs", "namespace T { public static class K { public static string Kind() {\n#if DEBUG\n  return \"debug\";\n#else\n  return \"release\";\n#endif\n} } }"));
+
+    Assert.True(library.TryCompile(new LibraryBuildContext(BuildKind.Debug), out var debug, out var diagnosis), diagnosis?.ToString());
+    Assert.True(library.TryCompile(new LibraryBuildContext(BuildKind.Release), out var release, out diagnosis), diagnosis?.ToString());
+
+    Assert.Equal("debug", Call(debug, "T.K", "Kind"));
+    Assert.Equal("release", Call(release, "T.K", "Kind"));
+    Assert.True(debug.TryLoad(out var debugAssembly));
+    Assert.True(release.TryLoad(out var releaseAssembly));
+    Assert.True(debugAssembly!.GetCustomAttribute<System.Diagnostics.DebuggableAttribute>()!.IsJITOptimizerDisabled);
+    Assert.False(releaseAssembly!.GetCustomAttribute<System.Diagnostics.DebuggableAttribute>()!.IsJITOptimizerDisabled);
+  }
+
+  [Fact]
+  public void ReferenceThatDoesNotExistFailsTheBuild()
+  {
+    var library = SourceLibrary(("R.cs", "// r \"no-such-assembly.dll\"\nnamespace T { public static class R { } }"));
+
+    Assert.False(library.TryCompile(new LibraryBuildContext(), out var reference, out var diagnosis));
+
+    Assert.Null(reference);
+    var error = Assert.Single(diagnosis);
+    Assert.Equal(DiagnosticSeverity.Error, error.Severity);
+    Assert.Contains("no-such-assembly", error.Message);
   }
 }
