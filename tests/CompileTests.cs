@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Runtime.Loader;
 using Rhino.Runtime.Code.Diagnostics;
-using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Execution.Roslyn;
 using Rhino.Runtime.Code.Languages;
