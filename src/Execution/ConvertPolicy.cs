@@ -16,15 +16,15 @@ namespace Rhino.Runtime.Code.Execution
         Debug = 1,
         [EnumValueName("profile")]
         Profile = 2,
-        // kinds above Build trace their runs
+        // Build is a plain run; the kinds above it, Trace and Script, trace their runs
         [EnumValueName("run")]
         Build = Run,
         [EnumValueName("release")]
         Release = -1,
-        [EnumValueName("trace")]
-        Trace = 3,
-        [EnumValueName("script")]
-        Script = 4,
+        [EnumValueName("debug")]
+        Trace = Debug,
+        [EnumValueName("profile")]
+        Script = Profile,
         [EnumValueName("all")]
         All = -2
     }
