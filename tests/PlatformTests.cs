@@ -8,41 +8,12 @@ using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Hosting;
 
-// The host's part: a platform that keeps what is written to it.
-public sealed class TestPlatform : Rhino.Runtime.Code.Platform.Platform
-{
-  public static TestPlatform Instance { get; } = new TestPlatform("platform", new Version(1, 0));
-
-  public TestPlatform(string family, Version version)
-  {
-    Id = new PlatformIdentity("Tests Hosting", "tests", "Platform of the hosting tests", "tests.hosting", "tests.hosting." + family, version);
-  }
-
-  public StringBuilder Output { get; } = new StringBuilder();
-  public StringBuilder Errors { get; } = new StringBuilder();
-
-  public override PlatformIdentity Id { get; }
-  public override IPlatformDocument ActiveDocument => null;
-  public override IEnumerable<CompileReference> References => Array.Empty<CompileReference>();
-  public override IEnumerable<IStorageExtensionFilter> ReferenceFilters => Array.Empty<IStorageExtensionFilter>();
-  public override IEnumerable<EditorLibrary> EditorLibraries => Array.Empty<EditorLibrary>();
-  public override IEnumerable<IParamValueConverter> Converters => Array.Empty<IParamValueConverter>();
-  public override IEnumerable<CompileGuard> GetCompileGuards(BuildKind buildKind) => Array.Empty<CompileGuard>();
-  public override bool TryGetAssemblyPath(string name, out string path) { path = null; return false; }
-  public override void Write(string text) => Output.Append(text);
-  public override void WriteError(string text) => Errors.Append(text);
-  public override void Pause(PauseContext context) { }
-  public override void Resume() { }
-  public override IDebugControls CreateDebugControls() => null;
-}
-
 [Collection("host")]
 public class PlatformTests
 {
   public PlatformTests()
   {
     Host.Start();
-    RhinoCode.Platforms.Register(TestPlatform.Instance);
   }
 
   [Fact]

@@ -16,14 +16,13 @@ using Xunit;
 namespace Rhino.Runtime.Code.Tests.Running;
 
 // The caller's parts the running tests need, registered once per process under ids of their own:
-// a small runnable language, a platform receiving PlatformStream output, a converter, the one inspector.
+// a small runnable language, a converter, the one inspector (Host registers the platform).
 public static class RunHost
 {
   public const string Bang = "#! tests.running.script\n";
   public static readonly Guid IntConverterId = new Guid("6f1c2a4e-4a57-4b0c-9a3e-2f2d3c1b7a11");
 
   public static RunLanguage Language { get; } = new RunLanguage();
-  public static RunPlatform Platform { get; } = new RunPlatform();
   public static RunInspector Inspector { get; } = new RunInspector();
   public static IntFromTextConverter IntConverter { get; } = new IntFromTextConverter();
 
@@ -31,7 +30,6 @@ public static class RunHost
   {
     Host.Start();
     RhinoCode.Languages.Register(Language, Array.Empty<ILanguageSpecifier>());
-    RhinoCode.Platforms.Register(Platform);
     RhinoCode.ParamConverters.Register(IntConverter);
     Rhino.Runtime.Code.Inspection.Inspector.Register(Inspector);
   }
@@ -240,30 +238,6 @@ public sealed class IntFromTextConverter : ParamValueConverter<int>
       target = value;
     return target is not null;
   }
-}
-
-public sealed class RunPlatform : Platform.Platform
-{
-  readonly StringBuilder _output = new StringBuilder();
-
-  public override PlatformIdentity Id { get; } =
-    new PlatformIdentity("Tests Running", "running", "platform of the running tests", "tests", "tests.running.platform", new Version(1, 0));
-
-  public string Output { get { lock (_output) return _output.ToString(); } }
-
-  public override void Write(string text) { lock (_output) _output.Append(text); }
-  public override void WriteError(string text) => Write(text);
-
-  public override IPlatformDocument ActiveDocument => null;
-  public override IEnumerable<CompileReference> References => Array.Empty<CompileReference>();
-  public override IEnumerable<IStorageExtensionFilter> ReferenceFilters => Array.Empty<IStorageExtensionFilter>();
-  public override IEnumerable<EditorLibrary> EditorLibraries => Array.Empty<EditorLibrary>();
-  public override IEnumerable<IParamValueConverter> Converters => Array.Empty<IParamValueConverter>();
-  public override IEnumerable<CompileGuard> GetCompileGuards(BuildKind buildKind) => Array.Empty<CompileGuard>();
-  public override bool TryGetAssemblyPath(string name, out string path) { path = null; return false; }
-  public override void Pause(PauseContext context) { }
-  public override void Resume() { }
-  public override IDebugControls CreateDebugControls() => new RunDebugControls();
 }
 
 // The UI's part of debugging: each pause records the frame and the watch values, then applies the

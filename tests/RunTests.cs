@@ -48,7 +48,7 @@ public class RunTests
     await RhinoCode.RunScriptAsync(code);
 
     Assert.NotEqual(thread, code.ExecThreadId);
-    Assert.Contains(marker + Environment.NewLine, RunHost.Platform.Output);
+    Assert.Contains(marker + Environment.NewLine, TestPlatform.Instance.Output.ToString());
   }
 
   // job 6: the async header decides between an asynchronous and a synchronous run
