@@ -1,9 +1,6 @@
 using System.Text;
-using Rhino.Runtime.Code.Editing;
 using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Execution.Debugging;
 using Rhino.Runtime.Code.Platform;
-using Rhino.Runtime.Code.Storage;
 using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Hosting;
@@ -11,10 +8,7 @@ namespace Rhino.Runtime.Code.Tests.Hosting;
 [Collection("host")]
 public class PlatformTests
 {
-  public PlatformTests()
-  {
-    Host.Start();
-  }
+  public PlatformTests() => Host.Start();
 
   [Fact]
   public void RunOutputReachesRegisteredPlatform()
