@@ -356,11 +356,11 @@ public class RunTests
   [InlineData(typeof(Uri))]
   public void ParamTypeRoundTrips(Type type)
   {
-    var (writer, reader) = RunArchive.Create();
-    new Param("p", type, strict: false).Write(writer);
+    var archive = new Dictionary<string, object>();
+    new Param("p", type, strict: false).Write(Archive.Writer(archive));
 
     var param = new Param("other");
-    param.Read(reader);
+    param.Read(Archive.Reader(archive));
 
     Assert.Equal("p", param.Name);
     Assert.Equal(type, param.ValueType.Type);
