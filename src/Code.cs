@@ -497,8 +497,8 @@ namespace Rhino.Runtime.Code
             tracer.Detach();
         }
 
+        // a plain run begins no tracer, so there is nothing to end
         public void EndRun(RunContext context) { }
-
         public void EndRun() { }
 
         public void EndDebug(DebugContext context) => EndTracer(DebugControls, context);

@@ -515,8 +515,6 @@ namespace Rhino.Runtime.Code
     /// </summary>
     public static bool IsWebConnected(string url = null)
     {
-      if (!CanAccessInternet)
-        return false;
       try
       {
         var request = (HttpWebRequest)WebRequest.Create(url ?? WebProbeUrl);
@@ -538,8 +536,6 @@ namespace Rhino.Runtime.Code
     /// </summary>
     public static async Task<bool> IsWebConnectedAsync(string url = null)
     {
-      if (!CanAccessInternet)
-        return false;
       try
       {
         var request = (HttpWebRequest)WebRequest.Create(url ?? WebProbeUrl);

@@ -1,6 +1,7 @@
 using System.Text;
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Platform;
+using Rhino.Runtime.Code.Tests.Running;
 using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Hosting;
@@ -27,6 +28,12 @@ public class PlatformTests
 
     Assert.Equal("out texta line" + Environment.NewLine, platform.Output.ToString());
     Assert.Equal("error text", platform.Errors.ToString());
+
+    RhinoCode.RunScript(RunHost.Create("print run text"), new RunContext(defaultOutputStream: true, defaultErrorStream: true));
+    Assert.Throws<InvalidOperationException>(() =>
+      RhinoCode.RunScript(RunHost.Create("throw run error"), new RunContext(defaultOutputStream: true, defaultErrorStream: true)));
+    Assert.EndsWith("run text" + Environment.NewLine, platform.Output.ToString());
+    Assert.Contains("run error", platform.Errors.ToString());
   }
 
   [Fact]

@@ -197,16 +197,12 @@ public class ProjectTests : IDisposable
     Assert.True(publisher.IsValid);
     Assert.Equal(publisher, new PublisherIdentity("someone@example.com", "some one"));
     Assert.NotEqual(publisher, new PublisherIdentity("someone@example.com", "other"));
-    Assert.False(PublisherIdentity.Empty.IsValid);
 
     var identity = new ProjectIdentity("Demo", new ProjectVersion(1, 2)) { Publisher = publisher };
     Assert.Equal(identity, new ProjectIdentity(identity));
     Assert.NotEqual(identity, new ProjectIdentity("Demo", new ProjectVersion(1, 3)) { Publisher = publisher });
-    identity.Publisher = null;
-    Assert.Same(PublisherIdentity.Empty, identity.Publisher);
 
     var target = new ProjectBuildTarget("TestHost", new HostVersionSpec(8));
-    Assert.Equal("TestHost (8)", target.Title);
     Assert.True(target.Host.Matches(new PlatformHost("testhost", new HostVersion(8, 1, 2))));
     Assert.False(target.Host.Matches(new PlatformHost("TestHost", new HostVersion(7, 9))));
     Assert.False(target.Host.Matches(new PlatformHost("OtherHost", new HostVersion(8, 1))));

@@ -8,7 +8,6 @@ using Rhino.Runtime.Code.Execution.Debugging;
 using Rhino.Runtime.Code.Execution.Profiling;
 using Rhino.Runtime.Code.Inspection;
 using Rhino.Runtime.Code.Languages;
-using Rhino.Runtime.Code.Platform;
 using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;
 using Xunit;
@@ -77,7 +76,7 @@ public sealed class RunCode : Code
   // frames refer to the code by its uri; a code that was never stored gets one under the runtime base
   public Uri TraceUri => Uri ?? new Uri(RhinoCode.Base, "tests/running/" + Id);
 
-  protected override void BeginStreams(RunContext context) => _out = context.OutputStream ?? PlatformStream.CreateOutput();
+  protected override void BeginStreams(RunContext context) => _out = context.OutputStream ?? Stream.Null;
   protected override void EndStreams(ResetStreamPolicy resetPolicy) => _out = null;
 
   protected override void BeginTrace(IExecTracer tracer) => _tracer = tracer;

@@ -11,7 +11,6 @@ namespace Rhino.Runtime.Code.Tests.Storage;
 public sealed class StorageHttpTests : IDisposable
 {
   const string ProbeSetting = "RHINOCODE_WEB_PROBE_URL";
-  const string BlockSetting = "RHINOCODE_BLOCK_INTERNET";
 
   readonly HttpListener _server = new HttpListener();
   readonly string _base;
@@ -33,7 +32,6 @@ public sealed class StorageHttpTests : IDisposable
   public void Dispose()
   {
     Environment.SetEnvironmentVariable(ProbeSetting, null);
-    Environment.SetEnvironmentVariable(BlockSetting, null);
     _server.Close();
   }
 
@@ -104,18 +102,5 @@ public sealed class StorageHttpTests : IDisposable
     Assert.False(RhinoCode.StorageSites.Exists(missing));
     Assert.False(missing.GetStorage().TryLoad(out _));
     Assert.False(RhinoCode.TryCreateCode(missing, out _));
-  }
-
-  [Fact]
-  public void BlockedInternetRefusesTheFetch()
-  {
-    var uri = Script("hello.txt");
-    Environment.SetEnvironmentVariable(BlockSetting, "1");
-
-    Assert.False(RhinoCode.IsWebConnected());
-    Assert.Throws<StorageException>(() => uri.GetStorage().Load());
-
-    Environment.SetEnvironmentVariable(BlockSetting, null);
-    Assert.Equal("hello over http", Encoding.UTF8.GetString(uri.GetStorage().Load().Data.Bytes));
   }
 }

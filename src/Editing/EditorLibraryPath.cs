@@ -53,6 +53,11 @@ public sealed partial class EditorLibraryPath : EditorLibrary.IEditorLibraryPath
   /// <param name="title">The name of the new path.</param>
   /// <param name="card">The card attached to the new path.</param>
   /// <param name="attributes">The attributes of this new path.</param>
+  public EditorLibraryPath(EditorLibraryKind kind, Uri uri, string title, EditorLibraryCard card = default!, EditorLibraryAttribute attributes = default) : this(kind, uri, card, attributes)
+  {
+    this.Title = title;
+  }
+
   public EditorLibraryPath(EditorLibraryKind kind, Uri uri, EditorLibraryCard card, EditorLibraryAttribute attributes)
   {
     this.Kind = kind;
@@ -67,11 +72,6 @@ public sealed partial class EditorLibraryPath : EditorLibrary.IEditorLibraryPath
 
   public EditorLibraryPath(EditorLibraryKind kind, Uri uri, EditorLibraryCard card) : this(kind, uri, card, EditorLibraryAttribute.Empty)
   {
-  }
-
-  public EditorLibraryPath(EditorLibraryKind kind, Uri uri, string title, EditorLibraryCard card = default!, EditorLibraryAttribute attributes = default) : this(kind, uri, card, attributes)
-  {
-    this.Title = title;
   }
 
   void EditorLibrary.IEditorLibraryPath.Add(EditorLibraryPath path) => _paths.Add(path);

@@ -214,7 +214,9 @@ public class PackageSpecifierByText : CodeSpecifierByText<PackageSpecifierResult
           lineNumber++;
         }
         else
+        {
           break;
+        }
       }
     }
 

@@ -169,13 +169,16 @@ namespace Rhino.Runtime.Code.Execution
     {
       converter = null;
 
-      foreach (var item in Query())
+      foreach (var platform in RhinoCode.Platforms.Query())
       {
-        if (item.Id != id)
-          continue;
+        foreach (var item in platform.Converters)
+        {
+          if (item.Id != id)
+            continue;
 
-        converter = item;
-        return true;
+          converter = item;
+          return true;
+        }
       }
 
       return false;
