@@ -318,7 +318,7 @@ namespace Rhino.Runtime.Code
       // other options are not avaiable read output synchrounously.
       if (isRedirected)
       {
-        process.ErrorDataReceived += (sender, e) => stderr += e.Data;
+        process.ErrorDataReceived += (sender, e) => stderr += e.Data + Environment.NewLine;
         process.Start();
         process.BeginErrorReadLine();
         stdout = process.StandardOutput.ReadToEnd();

@@ -40,6 +40,11 @@ static class EditSample
         public void Move(int x, int y) { }
         public static Widget Create() => new Widget();
         public event System.EventHandler Changed;
+        static int s_count = 1;
+        Widget(string name) { Name = name; }
+        int Secret { get; set; }
+        event System.EventHandler Quiet;
+        public bool TryFind(string key, out int value) { value = s_count; return false; }
       }
 
       /// <summary>A point value.</summary>

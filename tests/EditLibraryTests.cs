@@ -49,7 +49,7 @@ public class EditLibraryTests
     Assert.Equal(EditorLibraryAttribute.ReadOnly, properties.Single(e => e.Title == "Area").Attributes);
 
     var methods = Child(widget, "Methods");
-    Assert.Equal(new[] { "Create()", "Draw()" }, Titles(methods.Entries));
+    Assert.Equal(new[] { "Create()", "Draw()", "TryFind(string, out int)" }, Titles(methods.Entries));
     Assert.Equal(EditorLibraryAttribute.Static, methods.Entries.Single(e => e.Title == "Create()").Attributes);
     Assert.Equal(new Uri("Ed.Shapes/Widget/methods/Draw()", UriKind.Relative), methods.Entries.Single(e => e.Title == "Draw()").Uri);
     var overloads = Assert.Single(methods.Paths);

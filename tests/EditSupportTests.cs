@@ -35,6 +35,9 @@ public class EditSupportTests
     await context.SetOptions(s_allOn | new EditorOptions { Diagnostics = false });
     await context.Diagnose();
     Assert.Empty(code.Diagnostics);
+
+    // only the diagnose options change
+    await context.SetOptions(new EditorOptions { DiagnoseOptions = new DiagnoseOptions { Hints = false } });
   }
 
   [Fact]

@@ -35,9 +35,12 @@ public sealed class TestPlatform : Rhino.Runtime.Code.Platform.Platform
 {
   public static TestPlatform Instance { get; } = new TestPlatform("platform", new Version(1, 0));
 
-  public TestPlatform(string family, Version version)
+  readonly IParamValueConverter[] _converters;
+
+  public TestPlatform(string family, Version version, params IParamValueConverter[] converters)
   {
     Id = new PlatformIdentity("Tests Hosting", "tests", "Platform of the tests", "tests.hosting", "tests.hosting." + family, version);
+    _converters = converters;
   }
 
   public StringBuilder Output { get; } = new StringBuilder();
@@ -48,7 +51,7 @@ public sealed class TestPlatform : Rhino.Runtime.Code.Platform.Platform
   public override IEnumerable<CompileReference> References => Array.Empty<CompileReference>();
   public override IEnumerable<IStorageExtensionFilter> ReferenceFilters => Array.Empty<IStorageExtensionFilter>();
   public override IEnumerable<EditorLibrary> EditorLibraries => Array.Empty<EditorLibrary>();
-  public override IEnumerable<IParamValueConverter> Converters => Array.Empty<IParamValueConverter>();
+  public override IEnumerable<IParamValueConverter> Converters => _converters;
   public override IEnumerable<CompileGuard> GetCompileGuards(BuildKind buildKind) => Array.Empty<CompileGuard>();
   public override bool TryGetAssemblyPath(string name, out string path) { path = null; return false; }
   public override void Write(string text) => Output.Append(text);

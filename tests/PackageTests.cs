@@ -98,7 +98,8 @@ public class PackageTests
     var reference = Assert.Single(references);
     Assert.EndsWith("lib/netstandard2.0/Crc32.NET.dll", reference.Path);
     Assert.True(reference.PathExists);
-    Assert.True(reference.TryLoad());
+    Assert.True(reference.TryLoad(out var assembly));
+    Assert.Equal(FeedPackage, assembly.GetName().Name);
   }
 
   [Theory]
@@ -111,7 +112,8 @@ public class PackageTests
     Assert.False(RhinoCode.TryRestorePackages(code));
 
     Assert.False(Specify(code).TryResolveReferences(code, out _, out var diagnosis));
-    Assert.Equal("RCODE005", Assert.Single(diagnosis).Id);
+    var diagnostic = Assert.Single(diagnosis);
+    Assert.Equal(("RCODE005", $"Error referencing {spec.Split(',', '>')[0]}. Package not yet installed."), (diagnostic.Id, diagnostic.Message));
   }
 
   [Fact]

@@ -20,6 +20,7 @@ public static class RunHost
 {
   public const string Bang = "#! tests.running.script\n";
   public static readonly Guid IntConverterId = new Guid("6f1c2a4e-4a57-4b0c-9a3e-2f2d3c1b7a11");
+  public static readonly Guid PlatformConverterId = new Guid("0b9d3e5a-7c21-4f4e-8d6b-5a1e2c3f4d70");
 
   public static RunLanguage Language { get; } = new RunLanguage();
   public static RunInspector Inspector { get; } = new RunInspector();
@@ -30,6 +31,7 @@ public static class RunHost
     Host.Start();
     RhinoCode.Languages.Register(Language, Array.Empty<ILanguageSpecifier>());
     RhinoCode.ParamConverters.Register(IntConverter);
+    RhinoCode.Platforms.Register(new TestPlatform("running", new Version(1, 0), new IntFromTextConverter(PlatformConverterId)));
     Rhino.Runtime.Code.Inspection.Inspector.Register(Inspector);
   }
 
@@ -228,7 +230,8 @@ public sealed class RunRuntime : Rhino.Runtime.Code.Languages.Runtime
 
 public sealed class IntFromTextConverter : ParamValueConverter<int>
 {
-  public IntFromTextConverter() : base(new ParamConverterIdentity(RunHost.IntConverterId, "Int From Text", "tests.running.converter")) { }
+  public IntFromTextConverter() : this(RunHost.IntConverterId) { }
+  public IntFromTextConverter(Guid id) : base(new ParamConverterIdentity(id, "Int From Text", "tests.running.converter")) { }
 
   public override bool Cast(ConvertDirection direction, object data, out object target)
   {

@@ -75,6 +75,8 @@ public class RunTests
     var code = RunHost.Create("in a\nset b a + 1\nout b");
     var context = new RunContext();
     Assert.True(RhinoCode.ParamConverters.TryGetConverter(RunHost.IntConverterId, out var converter));
+    // a subset holds the platform's converter and the registered one, each once
+    Assert.Equal(2, RhinoCode.ParamConverters.WherePasses(new ParamConverterSpec("tests.running.converter")).Query().Count());
     context.Inputs.ConvertPolicy = ConvertPolicy.ConvertAndMarsh;
     context.Outputs.ConvertPolicy = ConvertPolicy.ConvertAndMarsh;
     context.Inputs.Set("a", "41");

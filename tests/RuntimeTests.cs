@@ -32,9 +32,9 @@ public class RuntimeTests
       RhinoCode.Logger.Info("runtime test line");
       RhinoCode.Logger.Debug("below the level");
       Assert.Equal(new[] { "runtime test line" }, logged);
+      Assert.Contains("runtime test line", File.ReadAllText(Assert.Single(Directory.GetFiles(RhinoCode.LogsDirectory))));
       Assert.Contains("runtime test line", RhinoCode.Logger.Text);
       Assert.DoesNotContain("below the level", RhinoCode.Logger.Text);
-      Assert.Contains("runtime test line", File.ReadAllText(Assert.Single(Directory.GetFiles(RhinoCode.LogsDirectory))));
 
       var stage = RhinoCode.Stage.New();
       Assert.Equal(RhinoCode.Stage.Directory, Path.GetDirectoryName(stage));
@@ -85,7 +85,7 @@ public class RuntimeTests
     var result = RhinoCode.RunProcess(Shell, Script, CancellationToken.None);
     Assert.Equal(3, result.ExitCode);
     Assert.Equal("out\nmore\n", result.Output);
-    Assert.Equal("err", result.Error);
+    Assert.StartsWith("err" + Environment.NewLine, result.Error);
     Assert.Contains("Process exited with code 3", RhinoCode.Logger.Text);
 
     var output = new List<string>();

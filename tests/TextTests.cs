@@ -168,6 +168,8 @@ public class TextTests
     Assert.Equal(6, caret);
     Assert.False(support.Transform(code, "x", new DiagnoseOptions(), out var none));
     Assert.Null(none);
+    support.Clear<ISupportHoverTransformer>();
+    Assert.False(support.Transform(code, "x", 1, new HoverOptions(), out _, out _));
   }
 
   [Fact]

@@ -75,7 +75,7 @@ namespace Rhino.Runtime.Code.Editing
 
       if(m_options.Diagnostics is not null && m_options.Diagnostics != prevOpts.Diagnostics)
         await SetDiagnostics(m_options.Diagnostics.Value);
-      else if(m_options.DiagnoseOptions != prevOpts.DiagnoseOptions)
+      else if(m_options.Diagnostics is not null && m_options.DiagnoseOptions != prevOpts.DiagnoseOptions)
         await SetDiagnostics(m_options.Diagnostics.Value);
       if(m_options.Completion is not null && m_options.Completion != prevOpts.Completion)
         await SetCompletion(m_options.Completion.Value);

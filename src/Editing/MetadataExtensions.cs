@@ -66,7 +66,10 @@ public static class MetadataExtensions
   public static IEnumerable<MethodDefinition> GetExportedCtors(this TypeDefinition typeDef)
   {
     foreach (var ctor in typeDef.GetConstructors())
-      yield return ctor;
+    {
+      if (ctor.IsPublic)
+        yield return ctor;
+    }
   }
 
   public static IEnumerable<FieldDefinition> GetExportedFields(this TypeDefinition typeDef)
@@ -82,7 +85,7 @@ public static class MetadataExtensions
   {
     foreach (var prop in typeDef.Properties)
     {
-      if (!(prop.IsSpecialName || prop.IsRuntimeSpecialName))
+      if ((prop.GetMethod?.IsPublic == true || prop.SetMethod?.IsPublic == true) && !(prop.IsSpecialName || prop.IsRuntimeSpecialName))
         yield return prop;
     }
   }
@@ -100,7 +103,7 @@ public static class MetadataExtensions
   {
     foreach (var evt in typeDef.Events)
     {
-      if (!(evt.IsSpecialName || evt.IsRuntimeSpecialName))
+      if (evt.AddMethod?.IsPublic == true && !(evt.IsSpecialName || evt.IsRuntimeSpecialName))
         yield return evt;
     }
   }
@@ -263,7 +266,7 @@ public static class MetadataExtensions
       if (paramDef.IsOut)
       {
         sb.Append("out ");
-        sb.Append(paramDef.ParameterType.GetRepr());
+        sb.Append((paramDef.ParameterType is ByReferenceType byRef ? byRef.ElementType : paramDef.ParameterType).GetRepr());
       }
       else
       {

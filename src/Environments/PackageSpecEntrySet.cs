@@ -213,7 +213,7 @@ public class PackageSpecEntrySet : IReadOnlyCollection<PackageSpecEntry>, IEquat
             new Diagnostic(
               "RCODE005",
               DiagnosticSeverity.Error,
-              $"Error referencing {pkgSpecEntry}. Package not yet installed.",
+              $"Error referencing {pkgSpecs.Id}. Package not yet installed.",
               new CodeReference(uri, pkgSpecEntry.LineNumber, 0)));
         }
       }

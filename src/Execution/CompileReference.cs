@@ -101,7 +101,7 @@ namespace Rhino.Runtime.Code.Execution
     {
       assembly = default;
       if ( !IsAssembly ) return false;
-      return AssemblyPathSpec.TryLoadAssembly(Path);
+      return AssemblyPathSpec.TryLoadAssembly(Path, out assembly);
     }
 
     public override string Signature => Path.ComputeSignature();

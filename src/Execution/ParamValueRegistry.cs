@@ -62,7 +62,10 @@ namespace Rhino.Runtime.Code.Execution
 
   public sealed class ParamConverterRegistry : SimpleRegistry<IParamValueConverter, ParamConverterIdentity, ParamConverterSpec, ParamConverterRegistry>
   {
-    public ParamConverterRegistry() { }
+    // only the root registry adds the platforms' converters; subsets hold their own copies
+    private readonly bool m_withPlatforms;
+
+    public ParamConverterRegistry() { m_withPlatforms = true; }
 
     private ParamConverterRegistry(IDictionary<ParamConverterIdentity, IParamValueConverter> registry) : base(registry) { }
 
@@ -80,11 +83,14 @@ namespace Rhino.Runtime.Code.Execution
 
     public override IEnumerable<IParamValueConverter> Query()
     {
-      foreach (var platform in RhinoCode.Platforms.WherePasses(PlatformSpec.Any))
+      if (m_withPlatforms)
       {
-        foreach (var converter in platform.Converters)
+        foreach (var platform in RhinoCode.Platforms.WherePasses(PlatformSpec.Any))
         {
-          yield return converter;
+          foreach (var converter in platform.Converters)
+          {
+            yield return converter;
+          }
         }
       }
 

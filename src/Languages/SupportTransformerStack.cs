@@ -196,6 +196,7 @@ public sealed class SupportTransformerStack
     if (TryGetSupportStack<TTransformer>(out var stack))
     {
       stack!.Clear();
+      return default!;
     }
 
     throw new InvalidOperationException();

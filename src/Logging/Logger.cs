@@ -55,6 +55,7 @@ namespace Rhino.Runtime.Code.Logging
         var bytes = Encoding.UTF8.GetBytes(logString);
 
         _logStream.Write(bytes, 0, bytes.Length);
+        _logStream.Flush();
 
         if (MessageLogged != null)
         {
