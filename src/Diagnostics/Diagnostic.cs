@@ -136,7 +136,7 @@ namespace Rhino.Runtime.Code.Diagnostics
 
       // Ids and messages compare ordinally ignoring case. References go through the static
       // object.Equals, so two null references count as equal.
-      return Id.Equals(other.Id, StringComparison.OrdinalIgnoreCase) &&
+      return string.Equals(Id, other.Id, StringComparison.OrdinalIgnoreCase) &&
              Severity.Equals(other.Severity) &&
              Message.Equals(other.Message, StringComparison.OrdinalIgnoreCase) && 
              Equals(Reference, other.Reference);
@@ -150,7 +150,7 @@ namespace Rhino.Runtime.Code.Diagnostics
     public override int GetHashCode()
     {
       // Only the id is hashed.
-      return Id.GetHashCode();
+      return StringComparer.OrdinalIgnoreCase.GetHashCode(Id ?? string.Empty);
     }
 
     #endregion
