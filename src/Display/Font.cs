@@ -94,7 +94,7 @@ namespace Rhino.Runtime.Code.Display
     }
 
     /// <inheritdoc />
-    public override int GetHashCode() => Family.GetHashCode();
+    public override int GetHashCode() => Family?.GetHashCode() ?? 0;
 
     #region serialization
 
