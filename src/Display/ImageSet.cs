@@ -195,9 +195,9 @@ namespace Rhino.Runtime.Code.Display
     /// </summary>
     public new TLight Light
     {
-      // Casts the base property to TLight. The setter stores into the base, so the base view and
-      // the typed view always hold the same object.
-      get => (TLight)base.Light;
+      // Returns the base property as TLight, or null when it holds another image type. The setter
+      // stores into the base, so the base view and the typed view always hold the same object.
+      get => base.Light as TLight;
       set => base.Light = value;
     }
 
@@ -206,7 +206,7 @@ namespace Rhino.Runtime.Code.Display
     /// </summary>
     public new TDark Dark
     {
-      get => (TDark)base.Dark;
+      get => base.Dark as TDark;
       set => base.Dark = value;
     }
 
@@ -250,12 +250,12 @@ namespace Rhino.Runtime.Code.Display
     public override void Write(IWriter writer)
     {
       // Write only with contents
-      if (Light.HasImage)
+      if (Light?.HasImage == true)
       {
         writer.Write("light", Light);
       }
 
-      if (Dark.HasImage)
+      if (Dark?.HasImage == true)
       {
         writer.Write("dark", Dark);
       }
