@@ -60,7 +60,7 @@ namespace Rhino.Runtime.Code.Display
 
     public override bool Equals(object obj) => Equals(obj as Svg);
 
-    public override int GetHashCode() => SvgData.GetHashCode();
+    public override int GetHashCode() => StringComparer.InvariantCultureIgnoreCase.GetHashCode(SvgData);
 
     #endregion
 
