@@ -24,7 +24,7 @@ namespace Rhino.Runtime.Code.Display
     /// <summary>
     /// Gets whether the set has uris.
     /// </summary>
-    public bool HasUri => !string.IsNullOrWhiteSpace(Light.ToString()) || !string.IsNullOrWhiteSpace(Dark.ToString());
+    public bool HasUri => !string.IsNullOrWhiteSpace(Light?.ToString()) || !string.IsNullOrWhiteSpace(Dark?.ToString());
 
     /// <summary>
     /// Gets the uri for light theme.
@@ -85,8 +85,8 @@ namespace Rhino.Runtime.Code.Display
       if (other is null) { return false; }
 
       // Each side is compared with Uri.Equals, and a set never equals null.
-      return Light.Equals(other.Light) &&
-             Dark.Equals(other.Dark);
+      return Equals(Light, other.Light) &&
+             Equals(Dark, other.Dark);
     }
 
     public override bool Equals(object obj)
@@ -101,8 +101,8 @@ namespace Rhino.Runtime.Code.Display
         int hash = 17;
         // Combined the same way as in ImageSet: (391 + light hash) * 23 + dark hash, with overflow
         // wrapping.
-        hash = (hash * 23) + Light.GetHashCode();
-        hash = (hash * 23) + Dark.GetHashCode();
+        hash = (hash * 23) + (Light?.GetHashCode() ?? 0);
+        hash = (hash * 23) + (Dark?.GetHashCode() ?? 0);
 
         return hash;
       }
