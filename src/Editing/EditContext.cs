@@ -164,6 +164,7 @@ namespace Rhino.Runtime.Code.Editing
             var suppDiags = Support != null && Support.Capabilities.Diagnostics;
             if (optDiags && suppDiags)
             {
+                CancellationToken token;
                 lock (_tokensLock)
                 {
                     if (_diagToken != null)
@@ -173,15 +174,18 @@ namespace Rhino.Runtime.Code.Editing
                     }
 
                     _diagToken = new CancellationTokenSource();
+                    token = _diagToken.Token;
                 }
 
+                try
+                {
                 await Task.Run(() =>
                 {
-                    var localToken = _diagToken;
+                    var localToken = token;
 
                     try
                     {
-                        diags = Support.Diagnose(Code, options, _diagToken.Token);
+                        diags = Support.Diagnose(Code, options, localToken);
                         if (!localToken.IsCancellationRequested)
                             Code.Diagnostics = diags.ToList();
                     }
@@ -190,7 +194,11 @@ namespace Rhino.Runtime.Code.Editing
                         RhinoCode.Logger.Error("Error calling diagnose on language support | " + e.Message + "\n" + e.StackTrace);
                     }
 
-                }, _diagToken.Token);
+                }, token);
+                }
+                catch (OperationCanceledException)
+                {
+                }
                 
                 return diags;
             }
@@ -269,6 +277,19 @@ namespace Rhino.Runtime.Code.Editing
 
         public void Dispose()
         {
+            if (_diagTimer != null)
+            {
+                _diagTimer.Stop();
+                _diagTimer.Dispose();
+            }
+
+            lock (_tokensLock)
+            {
+                _diagToken?.Cancel();
+                _diagToken?.Dispose();
+                _diagToken = null;
+            }
+
             if (Support != null)
                 Support.Shutdown();
 
