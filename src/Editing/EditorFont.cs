@@ -31,7 +31,7 @@ namespace Rhino.Runtime.Code.Editing
 
         public bool Equals(EditorFont other)
         {
-            return GetHashCode() == other.GetHashCode();
+            return Family == other.Family && Size == other.Size;
         }
 
         public override bool Equals(object obj)
@@ -50,7 +50,7 @@ namespace Rhino.Runtime.Code.Editing
             unchecked
             {
                 int hash = 17;
-                hash = hash * 23 + Family.GetHashCode();
+                hash = hash * 23 + (Family is null ? 0 : Family.GetHashCode());
                 hash = hash * 23 + Size.GetHashCode();
                 return hash;
             }
