@@ -69,7 +69,11 @@ namespace Rhino.Runtime.Code.Editing
 
         public bool Equals(EditorFormatOptions other)
         {
-            return GetHashCode() == other.GetHashCode();
+            return TabSize == other.TabSize
+                && IndentWithSpaces == other.IndentWithSpaces
+                && TrailingWhitespace == other.TrailingWhitespace
+                && InsertFinalNewline == other.InsertFinalNewline
+                && TrimFinalNewline == other.TrimFinalNewline;
         }
 
         public override bool Equals(object obj)
