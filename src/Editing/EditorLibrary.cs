@@ -211,7 +211,7 @@ public abstract partial class EditorLibrary : IFastLibrary, IEquatable<ILibrary>
   private bool TryFindPath(ILibraryPath path, out EditorLibraryPath epath)
   {
     epath = null;
-    var p = GetPaths(m_root).FirstOrDefault(p => p.Equals(path));
+    var p = Paths.FirstOrDefault(p => p.Equals(path));
     if (p != null)
     {
       epath = p;
