@@ -44,7 +44,7 @@ public class EditorLibraryEntry : Template
     Kind = EditorLibraryKind.Module;
     this.Title = library.Name;
     this.Uri = library.Base;
-    this.Card = card;
+    this.Card = card ?? EditorLibraryCard.Empty;
     this.Attributes = attributes;
   }
 
@@ -71,7 +71,7 @@ public class EditorLibraryEntry : Template
     Kind = kind;
     this.Title = name;
     this.Uri = uri;
-    this.Card = card;
+    this.Card = card ?? EditorLibraryCard.Empty;
     this.Attributes = attributes;
   }
 
@@ -93,7 +93,7 @@ public class EditorLibraryEntry : Template
     Kind = EditorLibraryKind.Constructor;
     this.Title = ctorInfo.GetCtorRepr(false);
     this.Uri = uri;
-    this.Card = card;
+    this.Card = card ?? EditorLibraryCard.Empty;
     this.Attributes = attributes;
   }
 
@@ -115,7 +115,7 @@ public class EditorLibraryEntry : Template
     Kind = EditorLibraryKind.Method;
     this.Title = methodInfo.GetMethodRepr(false);
     this.Uri = uri;
-    this.Card = card;
+    this.Card = card ?? EditorLibraryCard.Empty;
     this.Attributes = attributes;
   }
 
