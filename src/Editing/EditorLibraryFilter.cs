@@ -126,7 +126,7 @@ public class EditorLibraryFilter : LibraryFilter, IEquatable<EditorLibraryFilter
   public override bool Matches(ICode code)
   {
     if (code is EditorLibraryEntry eentry)
-      return base.Matches(eentry);
+      return MatchesKind(eentry.Kind) && base.Matches(eentry);
     else
       return base.Matches(code);
   }
