@@ -233,10 +233,27 @@ public struct EditorOptions : IEquatable<EditorOptions>, ISerializable
 
   #region object overrides
 
-  /// <summary>Equals is based on <see cref="GetHashCode"/>.</summary>
+  /// <summary>Equals compares every field, including the nested groups.</summary>
   /// <param name="other">Ohter options to compare.</param>
   /// <returns>True if <paramref name="other"/> equals this. False otherwise.</returns>
-  public bool Equals(EditorOptions other) { return GetHashCode() == other.GetHashCode(); }
+  public bool Equals(EditorOptions other)
+  {
+    return LineNumbers == other.LineNumbers
+        && WhiteSpaces == other.WhiteSpaces
+        && WhiteSpaceIndent == other.WhiteSpaceIndent
+        && WhiteSpaceIndentSize == other.WhiteSpaceIndentSize
+        && IndentationGuides == other.IndentationGuides
+        && MiniMap == other.MiniMap
+        && Diagnostics == other.Diagnostics
+        && Formatting == other.Formatting
+        && Hover == other.Hover
+        && Completion == other.Completion
+        && DiagnoseOptions == other.DiagnoseOptions
+        && FormatOptions == other.FormatOptions
+        && HoverOptions == other.HoverOptions
+        && CompleteOptions == other.CompleteOptions
+        && CompleteSignatureOptions == other.CompleteSignatureOptions;
+  }
 
   /// <summary>
   /// Only a boxed EditorOptions can match; any other type, or null, gives false.
@@ -244,8 +261,8 @@ public struct EditorOptions : IEquatable<EditorOptions>, ISerializable
   public override bool Equals(object obj) { return obj is EditorOptions a && Equals(a); }
 
   /// <summary>
-  /// Mixes every field in declaration order into one integer. Because Equals compares these hashes,
-  /// a field left out here is also ignored by ==, != and the Empty checks of containing types.
+  /// Mixes every field in declaration order into one integer. Equal option sets always give the
+  /// same hash.
   /// </summary>
   public override int GetHashCode()
   {
