@@ -17,6 +17,8 @@ public class EditorStream : RunContextStream
   /// <summary>Determines whether underlying stream is standard error.</summary>
   protected bool m_errorStream;
 
+  private readonly System.Text.Decoder m_decoder = System.Text.Encoding.UTF8.GetDecoder();
+
   /// <returns>True if this is an error stream.</returns>
   public bool IsErrorStream { get { return m_errorStream; } }
 
@@ -36,7 +38,9 @@ public class EditorStream : RunContextStream
   public override void Write(byte[] buffer, int offset, int count)
   {
     base.Write(buffer, offset, count);
-    Write(System.Text.Encoding.UTF8.GetString(buffer, offset, count));
+    char[] chars = new char[m_decoder.GetCharCount(buffer, offset, count)];
+    m_decoder.GetChars(buffer, offset, count, chars, 0);
+    Write(new string(chars));
   }
 
   /// <summary>Override this method to capture the text being written.</summary>
