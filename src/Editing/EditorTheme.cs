@@ -2,7 +2,7 @@
  * Holds the editor's appearance, font and three error colours as nullable values, where null means
  * not set, so partial themes can be layered. The operators work field by field. The | and ^
  * operators let the right value win where set, - keeps the left values that differ from the right,
- * and & keeps the values both sides share. Equality compares the mixed hash of all five fields.
+ * and & keeps the values both sides share. Equality compares all five fields one by one.
  * Read and Write store each set field under a fixed key and skip nulls, and Read also accepts the
  * appearance under a second key.
  */
@@ -145,10 +145,14 @@ public struct EditorTheme : IEquatable<EditorTheme>, ISerializable
 
   #region object overrides
 
-  /// <summary>Equals is based on <see cref="GetHashCode"/>.</summary>
+  /// <summary>Equals compares each of the five fields.</summary>
   /// <param name="other">Other settings to compare.</param>
   /// <returns>True if <paramref name="other"/> equals this. False otherwise.</returns>
-  public bool Equals(EditorTheme other) { return GetHashCode() == other.GetHashCode(); }
+  public bool Equals(EditorTheme other)
+  {
+    return Appearance == other.Appearance && Font == other.Font && ErrorMessage == other.ErrorMessage
+      && ErrorMarker == other.ErrorMarker && ErrorLine == other.ErrorLine;
+  }
 
   /// <summary>
   /// Only a boxed EditorTheme can match; any other type, or null, gives false.
@@ -156,8 +160,8 @@ public struct EditorTheme : IEquatable<EditorTheme>, ISerializable
   public override bool Equals(object obj) { return obj is EditorTheme a && Equals(a); }
 
   /// <summary>
-  /// Mixes all five fields into one integer, and Equals compares only these values. A field left
-  /// out here would therefore be ignored by == and != as well.
+  /// Mixes all five fields into one integer, so themes that are equal give the same value. A field
+  /// left out here would not affect the hash.
   /// </summary>
   public override int GetHashCode()
   {
