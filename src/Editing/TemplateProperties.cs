@@ -53,12 +53,12 @@ namespace Rhino.Runtime.Code.Editing
 
     public virtual int CompareTo(ICode other)
     {
-      // A null other sorts before this template. An empty or null Title always returns -1, placing
-      // this template first whatever the other title is.
+      // A null other sorts before this template. An empty or null Title returns -1, placing this
+      // template first, unless the other title is also empty or null, which returns 0.
       if (other == null)
         return 1;
       if (string.IsNullOrEmpty(Title))
-        return -1;
+        return string.IsNullOrEmpty(other.Title) ? 0 : -1;
       // string.CompareTo is culture-sensitive, and it treats a null other.Title as less than any
       // non-empty title.
       return Title.CompareTo(other.Title);
@@ -77,7 +77,7 @@ namespace Rhino.Runtime.Code.Editing
 
     public override int GetHashCode()
     {
-      return LanguageSpec.GetHashCode();
+      return Id.GetHashCode();
     }
 
     public override string ToString()
