@@ -39,7 +39,7 @@ namespace Rhino.Runtime.Code.Editing
       using (var stream = new System.IO.FileStream(xmlPath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
       using (var xml = System.Xml.XmlReader.Create(stream))
       {
-        while (xml.Read())
+        while (!xml.EOF)
         {
           if (xml.NodeType == XmlNodeType.Element && xml.Name == "member")
           {
@@ -47,6 +47,10 @@ namespace Rhino.Runtime.Code.Editing
             // ReadOuterXml leaves the reader on the node after the element, so the loop carries on
             // from there. A repeated name overwrites the earlier entry, so the last one wins.
             _docMembers[name] = xml.ReadOuterXml();
+          }
+          else
+          {
+            xml.Read();
           }
         }
       }
