@@ -30,7 +30,7 @@ namespace Rhino.Runtime.Code.Environments
     {
       var exres = Extract();
       if (exres.Success)
-        return ExtractZipTo(exres.Value, Path.Combine(Path.GetTempPath(), ResourceKey), deleteZipAfterExtract);
+        return ExtractZipTo(exres.Value, Path.Combine(Path.GetTempPath(), ResourceKey + "_extracted"), deleteZipAfterExtract);
 
       return new ExtractZipResult(exres);
     }
