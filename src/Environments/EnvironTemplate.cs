@@ -19,7 +19,7 @@ namespace Rhino.Runtime.Code.Environments
     public bool Equals(IEnvironTemplate other)
     {
       if (other is null) return false;
-      return GetHashCode() == other.GetHashCode();
+      return string.Equals(Id, other.Id, StringComparison.Ordinal);
     }
 
     public override bool Equals(object obj)
