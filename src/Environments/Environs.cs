@@ -352,7 +352,7 @@ namespace Rhino.Runtime.Code.Environments
     public override string ToString() =>
       $"\"{Id}\" @ {Location}";
 
-    public bool Equals(IEnviron other) => other is null ? false : GetHashCode() == other.GetHashCode();
+    public bool Equals(IEnviron other) => other is null ? false : string.Equals(Id, other.Id, StringComparison.Ordinal);
 
     public override bool Equals(object obj) => Equals(obj as IEnviron);
 
