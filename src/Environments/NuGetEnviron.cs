@@ -329,7 +329,7 @@ public class NuGetEnviron : Environ<NuGetPackage>
       {
         using (var cts = new CancellationTokenSource(timeout))
         {
-          var pkgDownload = Task.Run(async () =>
+          using var pkgDownload = Task.Run(async () =>
               await s_downloadResource!.GetDownloadResourceResultAsync(
                   pkgId,
                   new PackageDownloadContext(new SourceCacheContext { DirectDownload = false }),
