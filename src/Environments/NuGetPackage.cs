@@ -45,7 +45,7 @@ public class NuGetPackage: Package
 
   public IEnumerable<NuGetPackageSpec> GetDependencies()
   {
-    var reader = new PackageArchiveReader(_nupkgPath);
+    using var reader = new PackageArchiveReader(_nupkgPath);
 
     foreach (var depGroup in reader.GetPackageDependencies())
     {
@@ -69,14 +69,14 @@ public class NuGetPackage: Package
 
   public IEnumerable<string> GetLibraries(TargetRuntime runtime = TargetRuntime.Any)
   {
-    var reader = new PackageArchiveReader(_nupkgPath);
+    using var reader = new PackageArchiveReader(_nupkgPath);
 
-    return GetLibraries(reader, runtime);
+    return GetLibraries(reader, runtime).ToList();
   }
 
   public IEnumerable<string> GetFiles()
   {
-    var reader = new PackageArchiveReader(_nupkgPath);
+    using var reader = new PackageArchiveReader(_nupkgPath);
 
     var files = reader.GetFiles().Select(p => Path.Combine(_path, p).ToNormPath());
 
@@ -86,7 +86,7 @@ public class NuGetPackage: Package
 
   public IEnumerable<string> GetFiles(string subPath)
   {
-    var reader = new PackageArchiveReader(_nupkgPath);
+    using var reader = new PackageArchiveReader(_nupkgPath);
 
     var fullPath = Path.GetFullPath(Path.Combine(_path, subPath));
 
@@ -127,7 +127,7 @@ public class NuGetPackage: Package
     HashSet<string> cache,
     TargetRuntime runtime = TargetRuntime.Any)
   {
-    var reader = new PackageArchiveReader(_nupkgPath);
+    using var reader = new PackageArchiveReader(_nupkgPath);
 
     foreach (var library in GetLibraries(reader, runtime))
     {
