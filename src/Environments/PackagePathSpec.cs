@@ -75,7 +75,11 @@ namespace Rhino.Runtime.Code.Environments
       if (baseUri?.IsFile != true)
         return null;
 
-      return Path.GetDirectoryName(baseUri.ToPath());
+      var basePath = baseUri.ToPath();
+      if (Directory.Exists(basePath))
+        return basePath;
+
+      return Path.GetDirectoryName(basePath);
     }
   }
 }
