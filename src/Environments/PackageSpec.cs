@@ -280,7 +280,7 @@ namespace Rhino.Runtime.Code.Environments
 
     public override bool Equals(object obj) => Equals(obj as PackageSpec);
 
-    public override int GetHashCode() => GetSpec().GetHashCode();
+    public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(Id) ^ (int)CompareRule;
 
     public override string ToString() => GetSpec();
 
