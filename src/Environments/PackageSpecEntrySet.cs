@@ -248,9 +248,13 @@ public class PackageSpecEntrySet : IReadOnlyCollection<PackageSpecEntry>, IEquat
         text.Append(entry.PackageSpecs.Signature);
       }
 
-      var hash = s_hasher.ComputeHash(Encoding.UTF8.GetBytes(text.ToString()));
+      byte[] hash;
+      lock (s_hasher)
+      {
+        hash = s_hasher.ComputeHash(Encoding.UTF8.GetBytes(text.ToString()));
+      }
 
-      return Encoding.UTF8.GetString(hash);
+      return Convert.ToBase64String(hash);
     }
   }
 
