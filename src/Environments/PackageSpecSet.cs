@@ -40,7 +40,8 @@ namespace Rhino.Runtime.Code.Environments
         foreach (var spec in m_pkgSpecs)
           registryStr.Append(spec.ToString());
 
-        return Encoding.UTF8.GetString(s_hasher.ComputeHash(Encoding.UTF8.GetBytes(registryStr.ToString())));
+        lock (s_hasher)
+          return BitConverter.ToString(s_hasher.ComputeHash(Encoding.UTF8.GetBytes(registryStr.ToString()))).Replace("-", string.Empty);
       }
     }
 
