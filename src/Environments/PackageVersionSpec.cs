@@ -18,7 +18,7 @@ public class PackageVersionSpec :
   , IComparable
   , ISerializable
 {
-  static readonly Regex s_versionFinder = new Regex(@"(?<major>\d+|\*)(\.(?<minor>\d+|\*))?(\.(?<patch>\d+|\*))?(\-(?<release>[^.\n\r\+]*))?(\+(?<build>[^.\n\r]*))?");
+  static readonly Regex s_versionFinder = new Regex(@"(?<major>\d+|\*)(\.(?<minor>\d+|\*))?(\.(?<patch>\d+|\*))?(\-(?<release>[^\n\r\+]*))?(\+(?<build>[^.\n\r]*))?");
   protected const string RULE_ANY = "*";
 
   /// <summary>
@@ -393,7 +393,7 @@ public class PackageVersionSpec :
     if (order != 0)
       return order;
 
-    order = PreRelease.CompareTo(other.PreRelease);
+    order = HasPreRelease == other.HasPreRelease ? PreRelease.CompareTo(other.PreRelease) : (HasPreRelease ? -1 : 1);
     if (order != 0)
       return order;
 
@@ -467,7 +467,7 @@ public class PackageVersionSpec :
   static bool TryIsNewerThan(string otherprerelease, string prerelease, out bool result)
   {
     result = false;
-    int compare = otherprerelease.CompareTo(prerelease);
+    int compare = string.IsNullOrWhiteSpace(otherprerelease) == string.IsNullOrWhiteSpace(prerelease) ? otherprerelease.CompareTo(prerelease) : (string.IsNullOrWhiteSpace(otherprerelease) ? 1 : -1);
     if (compare < 0)
     {
       result = false;
@@ -516,7 +516,7 @@ public class PackageVersionSpec :
   static bool TryIsOlderThan(string otherprerelease, string prerelease, out bool result)
   {
     result = false;
-    int compare = otherprerelease.CompareTo(prerelease);
+    int compare = string.IsNullOrWhiteSpace(otherprerelease) == string.IsNullOrWhiteSpace(prerelease) ? otherprerelease.CompareTo(prerelease) : (string.IsNullOrWhiteSpace(otherprerelease) ? 1 : -1);
     if (compare < 0)
     {
       result = true;
