@@ -14,7 +14,7 @@ public class PythonWheelSpec : PackagePathSpec
     if (path.EndsWith(".whl", StringComparison.InvariantCultureIgnoreCase))
     {
       string[] termsRaw = Path.GetFileName(path).Split('-');
-      if (termsRaw.Length != 5)
+      if (termsRaw.Length != 5 && termsRaw.Length != 6)
         throw new Exception("Bad wheel resource name");
       string id = termsRaw[0];
       PackageVersion version = new PackageVersion(new PackageVersionSpec(termsRaw[1]));
