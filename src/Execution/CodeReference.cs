@@ -109,7 +109,10 @@ namespace Rhino.Runtime.Code.Execution
 			if (string.IsNullOrWhiteSpace(repr))
 				throw new ArgumentNullException(nameof(repr));
 
-			var split = repr.Split(SEPARATOR);
+			int index = repr.LastIndexOf(SEPARATOR);
+			var split = index > 0 && TextPosition.TryParse(repr.Substring(index + 1), out _)
+				? new[] { repr.Substring(0, index), repr.Substring(index + 1) }
+				: new[] { repr };
 
 			if (split.Length == 1 || split.Length == 2)
 			{
