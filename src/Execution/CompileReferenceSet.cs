@@ -48,8 +48,17 @@ public class CompileReferenceSet<TReference> : ConcurrentHashSet<TReference>
     get
     {
       var builder = new StringBuilder();
-      foreach (var item in m_items)
-        builder.Append(item.Signature);
+      m_lock.EnterReadLock();
+      try
+      {
+        foreach (var item in m_items)
+          builder.Append(item.Signature);
+      }
+      finally
+      {
+        if (m_lock.IsReadLockHeld)
+          m_lock.ExitReadLock();
+      }
       return builder.ToString().ComputeSignature();
     }
   }
