@@ -74,13 +74,13 @@ namespace Rhino.Runtime.Code.Execution
     public void Merge(ContextOptions options)
     {
       foreach (var kvp in options.m_params)
-        m_params.Add(kvp.Key, kvp.Value);
+        m_params[kvp.Key] = kvp.Value;
     }
 
     public void Merge(ReadOnlyContextOptions options)
     {
       foreach (var key in options)
-        m_params.Add(key, options[key]);
+        m_params[key] = options[key];
     }
 
     public ReadOnlyContextOptions ToReadOnlyContextOptions()
