@@ -37,11 +37,11 @@ namespace Rhino.Runtime.Code.Execution.Debugging
                         case "reference":
                             if (reader.TryRead("breakpoint", out CodeReferenceBreakpoint cr))
                                 data = cr;
-                            return true;
+                            return data != null;
                         case "frame":
                             if (reader.TryRead("breakpoint", out CodeFrameBreakpoint cf))
                                 data = cf;
-                            return true;
+                            return data != null;
                     }
                 }
 
