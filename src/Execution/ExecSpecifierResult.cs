@@ -35,7 +35,7 @@ namespace Rhino.Runtime.Code.Execution
 				bool hasEnvironId, string environId,
 				bool hasSearchPaths, IEnumerable<string> searchPaths,
 				bool hasAsync, bool? isAsync,
-				bool hasContextOptions, ReadOnlyContextOptions contextOptions) : base(hasPlatform || hasAsync || hasContextOptions, code)
+				bool hasContextOptions, ReadOnlyContextOptions contextOptions) : base(hasPlatform || hasEnvironId || hasSearchPaths || hasAsync || hasContextOptions, code)
 		{
 			_hasPlatform = hasPlatform;
 			_platformSpec = platformSpec;
