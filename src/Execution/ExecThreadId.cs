@@ -2,7 +2,7 @@
  * Identifies a script thread by an integer id plus a display name, defaulting to "Thread" and to
  * -1 for Empty. Equality and hashing use only the integer id, so renaming a thread keeps it equal.
  * The subclass adds a long NativeThreadId that takes part in equality when both sides carry one
- * and alone forms its hash.
+ * but does not take part in its hash.
  */
 using System;
 using System.Threading;
@@ -161,8 +161,8 @@ namespace Rhino.Runtime.Code.Execution
     }
 
     /// <summary>
-    /// Hashes by NativeThreadId alone, while the base class hashes the integer id.
+    /// Hashes by the integer id, as the base class does, so ids that compare equal hash alike.
     /// </summary>
-    public override int GetHashCode() => NativeThreadId.GetHashCode();
+    public override int GetHashCode() => base.GetHashCode();
   }
 }
