@@ -108,7 +108,7 @@ namespace Rhino.Runtime.Code.Execution
       if (value is null)
         return false;
 
-      var attribs = value.GetType().GetCustomAttributes(typeof(DebuggerBrowsableAttribute), false);
+      var attribs = (value as System.Reflection.MemberInfo ?? value.GetType()).GetCustomAttributes(typeof(DebuggerBrowsableAttribute), false);
       if (attribs != null && attribs.Length > 0)
       {
         state = (attribs[0] as DebuggerBrowsableAttribute).State;
@@ -187,8 +187,8 @@ namespace Rhino.Runtime.Code.Execution
     {
       /*
        * NOTE:
-       *  Will evaluate through comparison of TV : T, will also not consider 
-       *  when T is of parent type relative to TV.
+       *  Will evaluate through comparison of TV : T, so T may also be
+       *  of parent type relative to TV.
        */
 
       value = default(T);
@@ -196,7 +196,7 @@ namespace Rhino.Runtime.Code.Execution
       if (m_value is null)
         return false;
 
-      if (m_valueType.IsAssignableFrom(typeof(T)))
+      if (typeof(T).IsAssignableFrom(m_valueType))
       {
         value = (T)m_value;
         return true;
@@ -499,6 +499,6 @@ namespace Rhino.Runtime.Code.Execution
 
     public override bool Equals(object obj) => Equals(obj as ExecVariable);
 
-    public override int GetHashCode() => Id.GetHashCode();
+    public override int GetHashCode() => m_value?.GetHashCode() ?? 0;
   }
 }
