@@ -166,7 +166,10 @@ namespace Rhino.Runtime.Code.Execution
 
 		public override int GetHashCode()
 		{
-			return m_params.GetHashCode();
+			int hash = 17;
+			foreach (var p in m_params)
+				hash = unchecked(hash * 31 + (p?.GetHashCode() ?? 0));
+			return hash;
 		}
 
 		#endregion
