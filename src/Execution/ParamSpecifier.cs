@@ -41,7 +41,7 @@ namespace Rhino.Runtime.Code.Execution
     {
       if (other is null) return false;
 
-      return GetHashCode() == other.GetHashCode();
+      return string.Equals(Name, other.Name, StringComparison.Ordinal) && Equals(ValueType, other.ValueType);
     }
 
     public override bool Equals(object obj) => Equals(obj as ParamSpec);
