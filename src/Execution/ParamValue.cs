@@ -120,6 +120,8 @@ namespace Rhino.Runtime.Code.Execution
 			}
 			catch (ParamConvertException ex)
 			{
+				if (resetOnError)
+					Value = Missing.Value;
 				if (String.IsNullOrEmpty(name))
 					throw;
 				else
@@ -127,10 +129,14 @@ namespace Rhino.Runtime.Code.Execution
 			}
 			catch (Exception)
 			{
+				ParamConvertException castException;
 				if (String.IsNullOrEmpty(name))
-					throw new ParamConvertException(this);
+					castException = new ParamConvertException(this);
 				else
-					throw new ParamConvertException(name, this);
+					castException = new ParamConvertException(name, this);
+				if (resetOnError)
+					Value = Missing.Value;
+				throw castException;
 
 			}
 
@@ -232,7 +238,7 @@ namespace Rhino.Runtime.Code.Execution
 		{
 			if (other is null)
 				return false;
-			return GetHashCode() == other.GetHashCode();
+			return object.Equals(Value, other.Value);
 		}
 
 		public override bool Equals(object obj)
