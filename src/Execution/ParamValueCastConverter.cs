@@ -21,7 +21,7 @@ namespace Rhino.Runtime.Code.Execution
 
 			if (TargetType.Type.IsAssignableFrom(data.GetType()))
 			{
-				target = Convert.ChangeType(data, TargetType.Type);
+				target = data;
 				return true;
 			}
 
@@ -46,7 +46,7 @@ namespace Rhino.Runtime.Code.Execution
 
 			if (TargetType.Type.IsAssignableFrom(data.GetType()))
 			{
-				target = Convert.ChangeType(data, TargetType.Type);
+				target = data;
 				return true;
 			}
 
