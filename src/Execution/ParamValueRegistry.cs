@@ -108,7 +108,7 @@ namespace Rhino.Runtime.Code.Execution
       var filtered = Query()
           .Where(q => paramConverterSpec.Matches(q.Id));
 
-      var dict = filtered.ToDictionary(s => s.Id);
+      var dict = filtered.GroupBy(s => s.Id).ToDictionary(g => g.Key, g => g.Last());
 
       return new ParamConverterRegistry(dict);
     }
@@ -121,7 +121,7 @@ namespace Rhino.Runtime.Code.Execution
       var filtered = Query()
           .Where(q => filter(q));
 
-      Dictionary<ParamConverterIdentity, IParamValueConverter> dict = filtered.ToDictionary(s => s.Id);
+      Dictionary<ParamConverterIdentity, IParamValueConverter> dict = filtered.GroupBy(s => s.Id).ToDictionary(g => g.Key, g => g.Last());
 
       return new ParamConverterRegistry(dict);
     }
@@ -131,7 +131,7 @@ namespace Rhino.Runtime.Code.Execution
       var filtered = Query()
           .Where(q => q is T);
 
-      var dict = filtered.ToDictionary(s => s.Id);
+      var dict = filtered.GroupBy(s => s.Id).ToDictionary(g => g.Key, g => g.Last());
 
       return new ParamConverterRegistry(dict);
     }
