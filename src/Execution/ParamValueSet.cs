@@ -28,7 +28,7 @@ namespace Rhino.Runtime.Code.Execution
 
     public object this[string name]
     {
-      get => _values[name];
+      get => _values[name].Value;
 
       set => Set(name, value);
     }
@@ -189,7 +189,7 @@ namespace Rhino.Runtime.Code.Execution
     {
       try
       {
-        Set(param.Name, value, canMarsh, canReset);
+        Set(param, value, canMarsh, canReset);
         return true;
       }
       catch { }
@@ -393,7 +393,7 @@ namespace Rhino.Runtime.Code.Execution
 
     public override bool Equals(object obj) => Equals(obj as ParamValueSet);
 
-    public override int GetHashCode() => _values.GetHashCode();
+    public override int GetHashCode() => Parameters.Aggregate(17, (hash, name) => unchecked(hash * 31 + (name?.GetHashCode() ?? 0)));
 
     #endregion Equality / HashCode
   }
