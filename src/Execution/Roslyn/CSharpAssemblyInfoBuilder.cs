@@ -63,7 +63,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
 
     public void Append(string statement)
     {
-      _usings.AppendLine(statement);
+      _statements.AppendLine(statement);
     }
 
     public CompileSource GetCompileSource()
