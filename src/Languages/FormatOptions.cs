@@ -89,10 +89,14 @@ namespace Rhino.Runtime.Code.Languages
         };
 
         /// <summary>
-        /// Compares hash codes, so every field that should affect equality must also be folded into
-        /// GetHashCode.
+        /// Compares every field, and each of them must also be folded into GetHashCode.
         /// </summary>
-        public bool Equals(FormatOptions other) => GetHashCode() == other.GetHashCode();
+        public bool Equals(FormatOptions other) =>
+            IndentSize == other.IndentSize &&
+            IndentWithSpaces == other.IndentWithSpaces &&
+            InsertFinalNewline == other.InsertFinalNewline &&
+            TrimFinalNewline == other.TrimFinalNewline &&
+            TrimTrailingWhiteSpace == other.TrimTrailingWhiteSpace;
         public override bool Equals(object obj)
         {
             if (obj is FormatOptions o)
