@@ -27,8 +27,8 @@ namespace Rhino.Runtime.Code.Languages
       };
     }
 
-    public static bool operator ==(LanguageCapabilities l, LanguageCapabilities r) => l.Equals(r);
-    public static bool operator !=(LanguageCapabilities l, LanguageCapabilities r) => !l.Equals(r);
+    public static bool operator ==(LanguageCapabilities l, LanguageCapabilities r) => l is null ? r is null : l.Equals(r);
+    public static bool operator !=(LanguageCapabilities l, LanguageCapabilities r) => !(l == r);
 
     public static LanguageCapabilities operator +(LanguageCapabilities l, LanguageCapabilities r) => l | r;
 
