@@ -153,7 +153,7 @@ namespace Rhino.Runtime.Code.Languages
 
       public LanguageSpec LanguageSpec { get; private set; }
 
-      public string Name { get; }
+      public string Name { get; private set; }
 
       public ILanguageStoredLibrary ToRelativeLibrary(Uri baseUri)
       {
@@ -203,6 +203,7 @@ namespace Rhino.Runtime.Code.Languages
         // Read Base and languageSpec
         Base = reader.ReadUri("base");
         LanguageSpec = reader.Read<LanguageSpec>("language");
+        Name = Base.GetEndpointTitle().ToItemPath();
       }
 
       public void Write(IWriter writer)
