@@ -26,5 +26,6 @@ public class LanguageLoadProgressReport
         Spec = progress.Spec;
         Value = progress.Value;
         Message = progress.Message;
+        IsComplete = progress.IsComplete;
     }
 }
