@@ -288,7 +288,12 @@ namespace Rhino.Runtime.Code.Languages
 
         private bool TryRegister(ILanguage lang)
         {
-            try { Register(lang); return true; } catch { return false; }
+            try { Register(lang); return true; }
+            catch (Exception e)
+            {
+                RhinoCode.Logger.Error($"Error registering language {lang.Id} | {e}");
+                return false;
+            }
         }
 
         public IEnumerable<IAwaitingLanguage> QueryAwaiting()
