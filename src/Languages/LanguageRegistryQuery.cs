@@ -86,12 +86,12 @@ namespace Rhino.Runtime.Code.Languages
 
             if (TryQuerySpec(code, out LanguageSpec spec, readText))
             {
-                return RhinoCode.Languages.WherePasses(spec);
+                return WherePasses(spec);
             }
 
             if (LanguageSpec.Any != code.LanguageSpec)
             {
-                return RhinoCode.Languages.WherePasses(code.LanguageSpec);
+                return WherePasses(code.LanguageSpec);
             }
 
             return new LanguageRegistryQuery();
@@ -184,7 +184,7 @@ namespace Rhino.Runtime.Code.Languages
 
         public IEnumerable<CompileReference> GetRuntimeReferences(LanguageSpec languageSpec)
         {
-            var latestLanguage = RhinoCode.Languages.QueryLatest(languageSpec);
+            var latestLanguage = QueryLatest(languageSpec);
 
             if (latestLanguage != null && latestLanguage.Runtime.References.Any())
             {
