@@ -73,7 +73,7 @@ public class LanguageSyntax
   /// <summary>
   /// Examples: "x1" and "_a" match, while "1x" and "a-b" do not.
   /// </summary>
-  private static readonly Regex s_varmatcher = new(@"^[_a-zA-Z][_a-zA-Z0-9]*$", RegexOptions.Multiline);
+  private static readonly Regex s_varmatcher = new(@"\A[_a-zA-Z][_a-zA-Z0-9]*\z");
 
   public static LanguageSyntax None { get; } = new();
 
