@@ -159,7 +159,7 @@ public abstract class PythonLangugeSupport<TCode> : LanguageSupport<TCode> where
             {
                 int lineNumber = 1;
                 var segmentBuilder = new StringBuilder();
-                var segment = s_blockComment.Replace(textBeforeDot, "$1 $3");
+                var segment = s_blockComment.Replace(textBeforeDot, m => m.Groups[1].Value + " " + new string('\n', m.Value.Count(ch => ch == '\n')) + m.Groups[3].Value);
                 foreach (var cline in segment.ToLinesLazy())
                 {
                     if (lineNumber == textPosition.LineNumber)
