@@ -83,7 +83,7 @@ namespace Rhino.Runtime.Code.Languages
     {
       if (other is null) return false;
 
-      return GetHashCode() == other.GetHashCode();
+      return _finder.Equals(other._finder) && LanguageSpec.Equals(other.LanguageSpec);
     }
     /// <inheritdoc/>
     public bool Equals(ILanguageSpecifier other) => Equals(other as TextLineLanguageSpecifier);
