@@ -227,16 +227,29 @@ namespace Rhino.Runtime.Code
     /// <summary>
     /// These lookups scan the set one by one, using either item equality or Id.
     /// </summary>
-    public virtual bool ContainsCode(ICode code) => m_codes.Any(c => c.Equals(code));
-    public virtual bool ContainsCode(Guid id) => m_codes.Any(c => c.Id == id);
+    public virtual bool ContainsCode(ICode code) => InLock(() => m_codes.Any(c => c.Equals(code)));
+    public virtual bool ContainsCode(Guid id) => InLock(() => m_codes.Any(c => c.Id == id));
 
     ICode ILibrary.FindCode(ICode code) => FindCode(code);
 
-    public virtual TCode FindCode(ICode code) => m_codes.FirstOrDefault(c => c.Equals(code));
+    public virtual TCode FindCode(ICode code) => InLock(() => m_codes.FirstOrDefault(c => c.Equals(code)));
 
     ICode ILibrary.FindCode(Guid id) => FindCode(id);
 
-    public virtual TCode FindCode(Guid id) => m_codes.FirstOrDefault(c => c.Id == id);
+    public virtual TCode FindCode(Guid id) => InLock(() => m_codes.FirstOrDefault(c => c.Id == id));
+
+    T InLock<T>(Func<T> func)
+    {
+      m_lock.EnterWriteLock();
+      try
+      {
+        return func();
+      }
+      finally
+      {
+        if (m_lock.IsWriteLockHeld) m_lock.ExitWriteLock();
+      }
+    }
 
     #endregion ILibrary Implementation
 
