@@ -73,27 +73,27 @@ namespace Rhino.Runtime.Code
       return
         (object)right == null ?
         (left != null) :
-        left.CompareTo(right) > 0;
+        (object)left != null && left.CompareTo(right) > 0;
     }
     public static bool operator <(LibraryPath left, LibraryPath right)
     {
       return
         (object)left == null ?
         (right != null) :
-        left.CompareTo(right) < 0;
+        (object)right != null && left.CompareTo(right) < 0;
     }
     public static bool operator >=(LibraryPath left, LibraryPath right)
     {
       return
         (object)right == null ?
         true :
-        left.CompareTo(right) >= 0;
+        (object)left != null && left.CompareTo(right) >= 0;
     }
     public static bool operator <=(LibraryPath left, LibraryPath right)
     {
       return (object)left == null ?
         true :
-        left.CompareTo(right) <= 0;
+        (object)right != null && left.CompareTo(right) <= 0;
     }
 
     public int CompareTo(LibraryPath other)
