@@ -232,7 +232,12 @@ namespace Rhino.Runtime.Code
     {
       // Replaces the contents without subscribing the libraries read in, and raises no event.
       if (reader.TryReadArray<TLibrary>(out var libraries))
+      {
+        foreach (var library in m_libraries)
+          UnsubscribeLibrary(library);
+
         m_libraries = new HashSet<TLibrary>(libraries);
+      }
     }
     public virtual void Write(IWriter writer)
     {
