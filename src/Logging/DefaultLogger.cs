@@ -19,7 +19,7 @@ namespace Rhino.Runtime.Code.Logging
     {
       if (! Directory.Exists(logsdir))
         Directory.CreateDirectory(logsdir);
-      _logfile = Path.Combine(logsdir, string.Format("rhinocode_{0}", Process.GetCurrentProcess().Id));
+      _logfile = Path.Combine(logsdir, string.Format("rhinocode_{0}.log", Process.GetCurrentProcess().Id));
       AppDomain.CurrentDomain.UnhandledException += DumpLogs;
     }
 
@@ -32,7 +32,7 @@ namespace Rhino.Runtime.Code.Logging
         if(e.ExceptionObject is Exception ex)
           Error(string.Format("Fatal unhandled exception: {0}", ex));
         else
-          Error(".net stack trace:\n" + Environment.StackTrace + ".log");
+          Error(".net stack trace:\n" + Environment.StackTrace);
 
         File.WriteAllText(_logfile, Read());
       }
@@ -44,14 +44,17 @@ namespace Rhino.Runtime.Code.Logging
 
     public string Read()
     {
-      s_logStreamWriter.Flush();
+      lock (s_writelock)
+      {
+        s_logStreamWriter.Flush();
 
-      var pos = s_logStreamReader.BaseStream.Position;
-      s_logStreamReader.BaseStream.Position = 0;
-      var text = s_logStreamReader.ReadToEnd();
-      s_logStreamReader.BaseStream.Position = pos;
+        var pos = s_logStreamReader.BaseStream.Position;
+        s_logStreamReader.BaseStream.Position = 0;
+        var text = s_logStreamReader.ReadToEnd();
+        s_logStreamReader.BaseStream.Position = pos;
 
-      return text;
+        return text;
+      }
     }
 
     #region ILogger (partial)
