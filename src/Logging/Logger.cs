@@ -25,7 +25,7 @@ namespace Rhino.Runtime.Code.Logging
       if (!Directory.Exists(logsdir))
         Directory.CreateDirectory(logsdir);
 
-      _logfile = Path.Combine(logsdir, $"rhinocode_{Process.GetCurrentProcess().Id}");
+      _logfile = Path.Combine(logsdir, $"rhinocode_{Process.GetCurrentProcess().Id}.log");
 
       try
       {
@@ -112,7 +112,7 @@ namespace Rhino.Runtime.Code.Logging
         if (e.ExceptionObject is Exception ex)
           Error($"Fatal unhandled exception: {ex.ToString()}");
         else
-          Error($".net stack trace:\n{Environment.StackTrace}.log");
+          Error($".net stack trace:\n{Environment.StackTrace}");
 
         File.WriteAllText(_logfile, Text);
       }
@@ -123,6 +123,7 @@ namespace Rhino.Runtime.Code.Logging
 
     public void Dispose()
     {
+      AppDomain.CurrentDomain.UnhandledException -= DumpLogs;
       _logStream?.Dispose();
       GC.SuppressFinalize(this);
     }
