@@ -41,7 +41,7 @@ namespace Rhino.Runtime.Code
 
     public static ParamType IDictionaryFrom(ParamType keyParamType, ParamType valueParamType) => IDictionaryFrom(keyParamType.Type, valueParamType.Type);
 
-    public static ParamType IDictionaryFrom(Type keyType, Type valueType) => GenericFrom(typeof(Dictionary<,>), keyType, valueType);
+    public static ParamType IDictionaryFrom(Type keyType, Type valueType) => GenericFrom(typeof(IDictionary<,>), keyType, valueType);
 
     public static ParamType GenericFrom(ParamType genericParamType, params ParamType[] paramTypes) => GenericFrom(genericParamType.Type, paramTypes);
 
@@ -143,7 +143,9 @@ namespace Rhino.Runtime.Code
       }
       else
       {
-        var ass = Assembly.Load(TryGetAssemblyName(reader));
+        Assembly ass = null;
+        try { ass = Assembly.Load(TryGetAssemblyName(reader)); }
+        catch (Exception) { ass = null; }
         var type = ass?.GetType(name);
         Type = type is null ? typeof(object) : type;
       }
