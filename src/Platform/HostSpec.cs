@@ -79,7 +79,9 @@ namespace Rhino.Runtime.Code.Platform {
 
       var name = string.IsNullOrEmpty(Name) || Name.Equals(host.Name, StringComparison.InvariantCultureIgnoreCase);
       var vers = Version.Matches(host.Version);
-      if(name && vers) {
+      var os = OS == TargetOS.Any || OS.Equals(host.OS);
+      var arch = Architecture == TargetArchitecture.Any || Architecture.Equals(host.Architecture);
+      if(name && vers && os && arch) {
         return true;
       }
       return false;
@@ -88,7 +90,7 @@ namespace Rhino.Runtime.Code.Platform {
     public bool Equals(Host other) {
       if (other == null) { return false; }
 
-      if (Name.Equals(other.Name)) {
+      if (string.Equals(Name, other.Name)) {
         if (OS.Equals(other.OS)) {
           if (Architecture.Equals(other.Architecture)) {
             if (Version.Equals(other.Version)) {
@@ -101,11 +103,17 @@ namespace Rhino.Runtime.Code.Platform {
     }
 
     public override bool Equals(object obj) {
+      if (obj is HostSpec spec) {
+        return string.Equals(Name, spec.Name)
+          && OS.Equals(spec.OS)
+          && Architecture.Equals(spec.Architecture)
+          && Equals(Version, spec.Version);
+      }
       return Equals(obj as Host);
     }
 
     public override int GetHashCode() {
-      int hash = unchecked((17 * 23) + Name.GetHashCode());
+      int hash = unchecked((17 * 23) + (Name?.GetHashCode() ?? 0));
       hash = unchecked((hash * 23) + Version.GetHashCode());
       hash = unchecked((hash * 23) + OS.GetHashCode());
       hash = unchecked((hash * 23) + Architecture.GetHashCode());
