@@ -196,8 +196,8 @@ namespace Rhino.Runtime.Code
       if (_endInit) return;
       if (message is null) throw new ArgumentNullException(nameof(message));
       if (diagnostics is null) throw new ArgumentNullException(nameof(diagnostics));
-      // Any non-null collection, even an empty one, produces ProgressErroredState. For example,
-      // EndInit("done", new Diagnostic[0]) leaves IsErrored true and IsComplete true.
+      // Only a non-empty collection produces ProgressErroredState; an empty one, such as
+      // EndInit("done", new Diagnostic[0]), ends in the ready state.
       var from = Progress;
       IProgressState to;
       if (diagnostics is null)
@@ -211,7 +211,7 @@ namespace Rhino.Runtime.Code
         {
           errored.Diagnostics.Add(diagnostic);
         }
-        to = errored;
+        to = errored.Diagnostics.Count > 0 ? (IProgressState)errored : new ProgressReadyState(message);
       }
       ChangeState(from, to);
       _endInit = true;
