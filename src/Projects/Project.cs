@@ -558,12 +558,16 @@ namespace Rhino.Runtime.Code.Projects
     {
       if (reader.TryRead(name, out TLibraries libraries))
         Libraries = libraries;
+      else
+        Libraries = new TLibraries();
     }
 
     protected virtual void ReadResources(IReader reader, string name)
     {
       if (reader.TryRead(name, out TResources resources))
         Resources = resources;
+      else
+        Resources = new TResources();
     }
 
     public override void Write(IWriter writer)
