@@ -92,7 +92,7 @@ namespace Rhino.Runtime.Code.Projects
       if (other == null)
         return false;
 
-      return GetHashCode() == other.GetHashCode();
+      return object.Equals(Host, other.Host) && string.Equals(Slug, other.Slug);
     }
 
     /// <inheritdoc/>
