@@ -46,6 +46,8 @@ namespace Rhino.Runtime.Code.Projects
             relativeLibraries.Add(library);
         }
       }
+      else
+        relativeLibraries.AddRange(m_libraries);
       return new ProjectLibraries(relativeLibraries);
     }
 
@@ -65,6 +67,8 @@ namespace Rhino.Runtime.Code.Projects
             absoluteLibraries.Add(library);
         }
       }
+      else
+        absoluteLibraries.AddRange(m_libraries);
       return new ProjectLibraries(absoluteLibraries);
     }
 
