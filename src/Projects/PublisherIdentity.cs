@@ -165,7 +165,7 @@ namespace Rhino.Runtime.Code.Projects
     /// <inheritdoc/>
     public override int GetHashCode()
     {
-      return Email.GetHashCode();
+      return StringComparer.InvariantCultureIgnoreCase.GetHashCode(Email);
     }
 
     /// <inheritdoc cref="ISerializable.Read(IReader)"/>
