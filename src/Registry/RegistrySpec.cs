@@ -55,7 +55,7 @@ namespace Rhino.Runtime.Code.Registry {
           get;
         } = new SpecTaxonomy();
 
-        private static readonly Regex s_partPattern = new Regex("(?<part>[A-Za-z0-9]+)", RegexOptions.IgnoreCase);
+        private static readonly Regex s_partPattern = new Regex("^(?<part>[A-Za-z0-9]+)$", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// The author-managed part of this <see cref="RegistrySpec.SpecTaxonomy"/> [Developer.Implementation.Family].
@@ -260,6 +260,8 @@ namespace Rhino.Runtime.Code.Registry {
           return Id.Equals(other.Id, StringComparison.InvariantCultureIgnoreCase);
         }
 
+        public override int GetHashCode() => StringComparer.InvariantCultureIgnoreCase.GetHashCode(Id);
+
         public Uri ToUri() {
           var builder = Family + "/";
           if (Implementation != STR_WILDCARD) {
@@ -362,7 +364,7 @@ namespace Rhino.Runtime.Code.Registry {
     public static bool operator >(RegistrySpec left, RegistrySpec right) {
       if (null == right)
         return null != left;
-      return left.Taxon > right.Taxon;
+      return null != left && left.Taxon > right.Taxon;
     }
 
     /// <summary>
@@ -375,7 +377,7 @@ namespace Rhino.Runtime.Code.Registry {
     public static bool operator <(RegistrySpec left, RegistrySpec right) {
       if (null == left)
         return null != right;
-      return left.Taxon < right.Taxon;
+      return null != right && left.Taxon < right.Taxon;
     }
 
     /// <summary>
@@ -387,7 +389,7 @@ namespace Rhino.Runtime.Code.Registry {
     /// <returns>True if the left object is not 'General' then the right object; otherwise False.</returns>
     public static bool operator >=(RegistrySpec left, RegistrySpec right) {
       if (null == right) return true;
-      return left.Taxon >= right.Taxon;
+      return null != left && left.Taxon >= right.Taxon;
     }
 
     /// <summary>
@@ -399,7 +401,7 @@ namespace Rhino.Runtime.Code.Registry {
     /// <returns>True if the left object is not 'Specific' then the right object; otherwise False.</returns>
     public static bool operator <=(RegistrySpec left, RegistrySpec right) {
       if (null == left) return true;
-      return left.Taxon <= right.Taxon;
+      return null != right && left.Taxon <= right.Taxon;
     }
     #endregion
 
