@@ -81,7 +81,7 @@ namespace Rhino.Runtime.Code.Registry
 
     public static bool operator >(RegistryVersionedSpec left, RegistryVersionedSpec right)
     {
-      if (right is null)
+      if (right is null || left is null)
       {
         return left is null != true;
       }
@@ -93,7 +93,7 @@ namespace Rhino.Runtime.Code.Registry
 
     public static bool operator <(RegistryVersionedSpec left, RegistryVersionedSpec right)
     {
-      if (left is null)
+      if (left is null || right is null)
       {
         return right is null != true;
       }
@@ -105,9 +105,9 @@ namespace Rhino.Runtime.Code.Registry
 
     public static bool operator >=(RegistryVersionedSpec left, RegistryVersionedSpec right)
     {
-      if (right is null)
+      if (right is null || left is null)
       {
-        return true;
+        return right is null;
       }
 
       var f = left.Taxon.CompareTo(right.Taxon);
@@ -117,9 +117,9 @@ namespace Rhino.Runtime.Code.Registry
 
     public static bool operator <=(RegistryVersionedSpec left, RegistryVersionedSpec right)
     {
-      if (left is null)
+      if (left is null || right is null)
       {
-        return true;
+        return left is null;
       }
 
       var f = left.Taxon.CompareTo(right.Taxon);
@@ -322,7 +322,7 @@ namespace Rhino.Runtime.Code.Registry
 
     public sealed class SpecVersion : RegistryProperty<int>
     {
-      private static readonly Regex s_partPattern = new Regex("(?<part>[0-9]+)", RegexOptions.IgnoreCase);
+      private static readonly Regex s_partPattern = new Regex("^(?<part>[0-9]+)$", RegexOptions.IgnoreCase);
 
       private readonly Version _version;
 
@@ -572,7 +572,7 @@ namespace Rhino.Runtime.Code.Registry
         spec.Append((Major == m_partAny) ? "*" : Major.ToString());
         spec.Append('.');
         spec.Append((Minor == m_partAny) ? "*" : Minor.ToString());
-        if (Patch > 0)
+        if (Patch > 0 || Build > 0)
         {
           spec.Append('.');
           spec.Append(Patch);
