@@ -35,12 +35,18 @@ namespace Rhino.Runtime.Code.Storage
     public override void Store(StorageData data)
     {
       _fileWatcher.EnableRaisingEvents = false;
-      lock (_ioLock)
-        File.WriteAllBytes(Uri, data.Bytes);
-      _curState = new StorageState(data.Signature);
-      Data = data;
-      StorageStored?.Invoke(this, new StorageStoredEventArgs());
-      _fileWatcher.EnableRaisingEvents = true;
+      try
+      {
+        lock (_ioLock)
+          File.WriteAllBytes(Uri, data.Bytes);
+        _curState = new StorageState(data.Signature);
+        Data = data;
+        StorageStored?.Invoke(this, new StorageStoredEventArgs());
+      }
+      finally
+      {
+        _fileWatcher.EnableRaisingEvents = true;
+      }
     }
 
     public bool Equals(FileStorage other)
