@@ -88,6 +88,7 @@ namespace Rhino.Runtime.Code.Storage.Local
             _fswatcher.Created += OnChanged;
             _fswatcher.Renamed += OnChanged;
             _fswatcher.Deleted += OnChanged;
+            _fswatcher.Changed += OnChanged;
             _fswatcher.EnableRaisingEvents = true;
 
             ResetWatcherFilters();
