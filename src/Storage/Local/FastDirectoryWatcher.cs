@@ -75,9 +75,10 @@ namespace Rhino.Runtime.Code.Storage.Local
         public void Watch(Uri directoryUri)
         {
             var uri = EnsureAbsoluteUri(directoryUri);
-            if (_watched.Add(uri))
+            if (_watched.Add(uri) && _enabled)
             {
                 var epath = CreateWatcher(uri);
+                SetWatcherFilters(epath);
                 _watchers.Add(epath);
             }
         }
@@ -96,9 +97,10 @@ namespace Rhino.Runtime.Code.Storage.Local
                         break;
                     }
                 }
+                var baseUri = uri.AbsoluteUri.EndsWith("/") ? uri : new Uri(uri.AbsoluteUri + "/");
                 foreach (var other in _watched.ToArray())
                 {
-                    if (uri.IsBaseOf(other))
+                    if (baseUri.IsBaseOf(other))
                     {
                         Unwatch(other);
                     }
