@@ -53,7 +53,7 @@ namespace Rhino.Runtime.Code.Storage.Local
                     {
                         return new StorageData(File.ReadAllBytes(m_localPath));
                     }
-                    catch when (i <= attempts)
+                    catch (IOException) when (i < attempts)
                     {
                         // If we're here, we probably got a 
                         // path with some server data in it.
@@ -74,10 +74,16 @@ namespace Rhino.Runtime.Code.Storage.Local
                 // so that we don't trigger a change event..
                 m_fswatcher.EnableRaisingEvents = false;
             }
-            m_localPath.WriteFile(data.Bytes);
-            if (m_fswatcher is not null)
+            try
             {
-                m_fswatcher.EnableRaisingEvents = true;
+                m_localPath.WriteFile(data.Bytes);
+            }
+            finally
+            {
+                if (m_fswatcher is not null)
+                {
+                    m_fswatcher.EnableRaisingEvents = true;
+                }
             }
         }
         
@@ -130,6 +136,11 @@ namespace Rhino.Runtime.Code.Storage.Local
                 m_localPath = e.FullPath;
                 var uri = new Uri(e.FullPath);
 
+                if (m_fswatcher is not null)
+                {
+                    m_fswatcher.Filter = Path.GetFileName(e.FullPath);
+                }
+
                 SetUriAndTitle(uri);
                 IsExpired = true;
                 IsDeleted = false;
@@ -144,10 +155,10 @@ namespace Rhino.Runtime.Code.Storage.Local
             if (!File.Exists(m_localPath))
             {
                 SetUriAndTitle(uri);
-                OnStorageDeleted(uri);
-
                 IsExpired = true;
                 IsDeleted = true;
+
+                OnStorageDeleted(uri);
             }
         }
         protected virtual void OnCreated(object source, FileSystemEventArgs e)
