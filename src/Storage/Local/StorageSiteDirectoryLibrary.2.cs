@@ -41,7 +41,19 @@ namespace Rhino.Runtime.Code.Storage.Local
     {
       var path = Base.ToPath();
       if (!Directory.Exists(path))
+      {
+        m_lock.EnterWriteLock();
+        try
+        {
+          m_codes.Clear();
+        }
+        finally
+        {
+          if (m_lock.IsWriteLockHeld)
+            m_lock.ExitWriteLock();
+        }
         return;
+      }
 
       var directory = new DirectoryInfo(path);
 
