@@ -220,7 +220,10 @@ namespace Rhino.Runtime.Code.Storage
 
     public override int GetHashCode()
     {
-      return Description.GetHashCode();
+      int hash = 17;
+      foreach (var extension in Extensions)
+        hash = unchecked(hash * 31 + (extension?.GetHashCode() ?? 0));
+      return hash;
     }
 
     public static StorageExtensionFilter PythonFile { get; } = new StorageExtensionFilter("Python (*.py)", "py");
