@@ -59,11 +59,11 @@ namespace Rhino.Runtime.Code.Storage
     }
 
     /// <summary>
-    /// Equality is decided by comparing hash codes, which are derived only from Appearance.
+    /// Equality is decided by comparing Appearance, with unset equal only to unset.
     /// </summary>
     public bool Equals(StorageSiteTheme other)
     {
-      return this.GetHashCode() == other.GetHashCode();
+      return this.Appearance == other.Appearance;
     }
 
     public override bool Equals(object obj)
