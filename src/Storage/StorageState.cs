@@ -68,9 +68,9 @@ namespace Rhino.Runtime.Code.Storage
     }
 
     /// <summary>
-    /// The hash is taken from the address only.
+    /// The hash is taken from the event only, so it stays consistent with Equals.
     /// </summary>
-    public override int GetHashCode() => Uri.GetHashCode();
+    public override int GetHashCode() => Event.GetHashCode();
 
     public override string ToString() => TimeStamp.ToString();
   }
