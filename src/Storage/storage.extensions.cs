@@ -131,7 +131,7 @@ namespace Rhino.Runtime.Code.Storage
       string host = string.Empty;
       if (unescapedUri.Contains(Uri.SchemeDelimiter))
       {
-        host = uri.Scheme + Uri.SchemeDelimiter + uri.Host + UriSeparator;
+        host = uri.Scheme + Uri.SchemeDelimiter + uri.Authority + UriSeparator;
         unescapedUri = unescapedUri.Substring(host.Length);
       }
 
@@ -174,7 +174,7 @@ namespace Rhino.Runtime.Code.Storage
       // node part of the uri... we are using a local Base uri for such cases.
       if (unescapedUri.Contains(Uri.SchemeDelimiter))
       {
-        unescapedFrom = uri.Scheme + Uri.SchemeDelimiter + uri.Host + UriSeparator;
+        unescapedFrom = uri.Scheme + Uri.SchemeDelimiter + uri.Authority + UriSeparator;
         hostIndex = unescapedFrom.Length;
       }
 
