@@ -132,7 +132,7 @@ namespace Rhino.Runtime.Code
     public virtual int CompareTo(ICode other)
     {
       if (other is null) return 1;
-      if (string.IsNullOrEmpty(Title)) return -1;
+      if (string.IsNullOrEmpty(Title)) return string.IsNullOrEmpty(other.Title) ? 0 : -1;
       return Title.CompareTo(other.Title);
     }
 
