@@ -342,7 +342,7 @@ namespace Rhino.Runtime.Code.Text
       if (text.TryGetIndexRange(cc.Range, out var start, out var end))
       {
         var count = (end - start);
-        if (string.IsNullOrEmpty(cc.Text) && count > 1)
+        if (string.IsNullOrEmpty(cc.Text) && count > 0)
         {
           text = text.Remove(start, count);
         }
@@ -405,6 +405,11 @@ namespace Rhino.Runtime.Code.Text
         {
           column++;
         }
+      }
+      if (line == position.LineNumber && column == position.ColumnNumber)
+      {
+        index = text.Length;
+        return true;
       }
       index = -1;
       return false;
