@@ -24,14 +24,14 @@ namespace Rhino.Runtime.Code.Text
       this.Text = text;
     }
 
-    public static bool operator ==(TextPatch l, TextPatch r) => l.Equals(r);
-    public static bool operator !=(TextPatch l, TextPatch r) => !l.Equals(r);
+    public static bool operator ==(TextPatch l, TextPatch r) => l is null ? r is null : l.Equals(r);
+    public static bool operator !=(TextPatch l, TextPatch r) => !(l == r);
 
     public bool Equals(TextPatch other)
     {
       if (other is null)
         return false;
-      return GetHashCode() == other.GetHashCode();
+      return string.Equals(Text, other.Text) && Equals(Range, other.Range);
     }
     public override bool Equals(object obj)
     {
