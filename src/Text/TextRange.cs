@@ -36,40 +36,33 @@ namespace Rhino.Runtime.Code.Text
 
     public static bool operator >(TextRange l, TextRange r)
     {
-      return (l.StartLine < r.StartLine)
-        && (l.StartColumn < r.StartColumn)
-        && (l.EndLine > r.EndLine)
-        && (l.EndColumn > r.EndColumn);
+      return (l.StartLine < r.StartLine || (l.StartLine == r.StartLine && l.StartColumn < r.StartColumn))
+        && (l.EndLine > r.EndLine || (l.EndLine == r.EndLine && l.EndColumn > r.EndColumn));
     }
     public static bool operator >=(TextRange l, TextRange r)
     {
-      return (l.StartLine <= r.StartLine)
-        && (l.StartColumn <= r.StartColumn)
-        && (l.EndLine >= r.EndLine)
-        && (l.EndColumn >= r.EndColumn);
+      return (l.StartLine < r.StartLine || (l.StartLine == r.StartLine && l.StartColumn <= r.StartColumn))
+        && (l.EndLine > r.EndLine || (l.EndLine == r.EndLine && l.EndColumn >= r.EndColumn));
     }
     public static bool operator <(TextRange l, TextRange r)
     {
-      return (l.StartLine > r.StartLine)
-        && (l.StartColumn > r.StartColumn)
-        && (l.EndLine < r.EndLine)
-        && (l.EndColumn < r.EndColumn);
+      return r > l;
     }
     public static bool operator <=(TextRange l, TextRange r)
     {
-      return (l.StartLine >= r.StartLine)
-        && (l.StartColumn >= r.StartColumn)
-        && (l.EndLine <= r.EndLine)
-        && (l.EndColumn <= r.EndColumn);
+      return r >= l;
     }
-    public static bool operator ==(TextRange l, TextRange r) => l.Equals(r);
-    public static bool operator !=(TextRange l, TextRange r) => !l.Equals(r);
+    public static bool operator ==(TextRange l, TextRange r) => l is null ? r is null : l.Equals(r);
+    public static bool operator !=(TextRange l, TextRange r) => !(l == r);
 
     public bool Equals(TextRange other)
     {
       if (other is null)
         return false;
-      return GetHashCode() == other.GetHashCode();
+      return StartLine == other.StartLine
+        && StartColumn == other.StartColumn
+        && EndLine == other.EndLine
+        && EndColumn == other.EndColumn;
     }
     public override bool Equals(object obj)
     {
