@@ -81,7 +81,7 @@ namespace Rhino.Runtime.Code.Text
     }
 
     public static bool operator !=(TextSearchCriteria left, TextSearchCriteria right) => !(left == right);
-    public static bool operator ==(TextSearchCriteria left, TextSearchCriteria right) => left.Equals(right);
+    public static bool operator ==(TextSearchCriteria left, TextSearchCriteria right) => left is null ? right is null : left.Equals(right);
     public virtual bool Equals(TextSearchCriteria other)
     {
       if (other is null)
