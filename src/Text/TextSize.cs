@@ -30,15 +30,15 @@ namespace Rhino.Runtime.Code.Text
         l.Height <= r.Height && l.Width <= r.Width;
 
     public static bool operator ==(TextSize l, TextSize r) =>
-        l.Equals(r);
+        l is null ? r is null : l.Equals(r);
 
     public static bool operator !=(TextSize l, TextSize r) =>
-        !l.Equals(r);
+        !(l == r);
 
     public bool Equals(TextSize other)
     {
       if (other is null) return false;
-      return GetHashCode() == other.GetHashCode();
+      return Height == other.Height && Width == other.Width;
     }
 
     public override bool Equals(object obj)
