@@ -126,6 +126,7 @@ namespace Rhino.Runtime.Code
 
       if (s_primitiveNames.TryGetValue(name, out var primitive)) { return primitive; }
       if (type.IsArray) { return GetTypeRepr(type.GetElementType(), full) + "[]"; }
+      if (type.IsGenericParameter) { return type.Name; }
       if (type.IsGenericType || type.IsGenericParameter || type.IsGenericTypeDefinition || type.IsConstructedGenericType)
       {
         return ConvertName(type, GetGenericRepr(name, type.GenericTypeArguments, full), full);
