@@ -41,8 +41,8 @@ namespace Rhino.Runtime.Code
         }
         m_tsource?.Dispose();
         m_tsource = new CancellationTokenSource();
+        return m_tsource.Token;
       }
-      return m_tsource.Token;
     }
 
     public void Dispose()
@@ -297,7 +297,18 @@ namespace Rhino.Runtime.Code
 
     public virtual IEnumerator<TItem> GetEnumerator()
     {
-      foreach (var item in m_items)
+      TItem[] snapshot;
+      m_lock.EnterReadLock();
+      try
+      {
+        snapshot = new TItem[m_items.Count];
+        m_items.CopyTo(snapshot);
+      }
+      finally
+      {
+        if (m_lock.IsReadLockHeld) m_lock.ExitReadLock();
+      }
+      foreach (var item in snapshot)
       {
         yield return item;
       }
