@@ -50,6 +50,8 @@ namespace Rhino.Runtime.Code.Execution
 
 		public Encoding TextEncoding { get; set; } = Encoding.UTF8;
 
+		private Decoder _decoder;
+
 		/// <summary>
 		/// Private to ensure People don't use this directly
 		/// to prevent cross platform issues.
@@ -70,8 +72,10 @@ namespace Rhino.Runtime.Code.Execution
 
 		public override void Write(byte[] buffer, int offset, int count)
 		{
-			var cs = TextEncoding.GetString(buffer, offset, count);
-			_writer(cs);
+			_decoder ??= TextEncoding.GetDecoder();
+			char[] chars = new char[_decoder.GetCharCount(buffer, offset, count)];
+			_decoder.GetChars(buffer, offset, count, chars, 0);
+			_writer(new string(chars));
 		}
 
 		public override void Flush()
