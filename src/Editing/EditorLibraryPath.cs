@@ -63,7 +63,7 @@ public sealed partial class EditorLibraryPath : EditorLibrary.IEditorLibraryPath
     this.Kind = kind;
     this.Uri = uri ?? throw new ArgumentNullException(nameof(uri));
     this.Title = card?.Title;
-    this.Card = card;
+    this.Card = card ?? EditorLibraryCard.Empty;
     this.Attributes = attributes;
     this.IsRoot = EditorLibraryKind.Module == kind;
     _paths = new HashSet<EditorLibraryPath>();
