@@ -21,7 +21,7 @@ namespace Rhino.Runtime.Code.Storage
     public bool Equals(IStorageTemplate other)
     {
       if (other is null) return false;
-      return GetHashCode() == other.GetHashCode();
+      return string.Equals(Uri, other.Uri, StringComparison.Ordinal);
     }
 
     public override bool Equals(object obj)
