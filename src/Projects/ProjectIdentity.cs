@@ -122,7 +122,9 @@ namespace Rhino.Runtime.Code.Projects
       if (other == null)
         return false;
 
-      return (this.GetHashCode() == other.GetHashCode()) &&
+      return (this.m_name.Equals(other.m_name)) &&
+             (this.m_version.Equals(other.m_version)) &&
+             (this.m_publisher.Equals(other.m_publisher)) &&
              (this.m_description.Equals(other.m_description)) &&
              (this.m_copyright.Equals(other.m_copyright)) &&
              (this.m_license.Equals(other.m_license)) &&
