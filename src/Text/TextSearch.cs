@@ -33,7 +33,7 @@ namespace Rhino.Runtime.Code.Text
 
     public static bool operator ==(TextSearchMatch left, TextSearchMatch right)
     {
-      return left.Equals(right);
+      return left is null ? right is null : left.Equals(right);
     }
 
     public bool Equals(TextSearchMatch other)
