@@ -79,7 +79,7 @@ namespace Rhino.Runtime.Code.Registry {
     public static bool operator >(RegistryProperty<TPart> left, RegistryProperty<TPart> right) {
       if (null == right)
         return null != left;
-      return left.CompareTo(right) > 0;
+      return null != left && left.CompareTo(right) > 0;
     }
 
     /// <summary>
@@ -92,7 +92,7 @@ namespace Rhino.Runtime.Code.Registry {
     public static bool operator <(RegistryProperty<TPart> left, RegistryProperty<TPart> right) {
       if (null == left)
         return null != right;
-      return left.CompareTo(right) < 0;
+      return null != right && left.CompareTo(right) < 0;
     }
 
     /// <summary>
