@@ -65,14 +65,13 @@ public sealed class SupportCapabilities : IEquatable<SupportCapabilities>
   #region Operators
 
   /// <summary>
-  /// Equals is called on the left operand, so a null left side throws NullReferenceException, while
-  /// a null right side yields false.
+  /// Two null sides are equal, and a null side never equals a set one.
   /// </summary>
   public static bool operator ==(SupportCapabilities l, SupportCapabilities r)
-    => l.Equals(r);
+    => l is null ? r is null : l.Equals(r);
 
   public static bool operator !=(SupportCapabilities l, SupportCapabilities r)
-    => !l.Equals(r);
+    => !(l == r);
 
   /// <summary>
   /// Example: Hover + Completion gives CanHover and CanComplete true, with the other two flags
