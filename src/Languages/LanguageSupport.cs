@@ -29,7 +29,9 @@ namespace Rhino.Runtime.Code.Languages
 
     public virtual Editing.EditorLibrary GetLibrary(string libraryName)
     {
-      var assembly = Assembly.Load(libraryName);
+      Assembly assembly = null;
+      try { assembly = Assembly.Load(libraryName); }
+      catch (Exception) { }
       if (assembly != null) return Editing.AssemblyEditorLibrary.FromAssembly(assembly);
       return null;
     }
