@@ -42,8 +42,10 @@ namespace Rhino.Runtime.Code.Diagnostics
 
         public override IEnumerator<Diagnostic> GetEnumerator()
         {
-            foreach (var d in m_items)
+            using var items = base.GetEnumerator();
+            while (items.MoveNext())
             {
+                var d = items.Current;
                 if (
                     SeverityFilter.Matches(d)
                     && Filters.All(f => f.Matches(d))
