@@ -77,6 +77,8 @@ public class PackageTests
     Assert.True(new PackageSpec("P<2").Matches(new PackageSpec("P==1.9")));
     Assert.False(new PackageSpec("P<2").Matches(new PackageSpec("P==2.0")));
     Assert.False(new PackageSpec("P==1.0").Matches(new PackageSpec("Q==1.0")));
+    Assert.True(new PackageSpec("P>1.0.0-beta").Matches(new PackageSpec("P==1.0.0")));
+    Assert.Equal("1.0.0-beta.1", new PackageVersionSpec("1.0.0-beta.1").ToString());
   }
 
   [Fact]

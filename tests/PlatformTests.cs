@@ -21,12 +21,16 @@ public class PlatformTests
     Assert.Contains(platform, RhinoCode.Platforms.WherePasses(new PlatformSpec("tests.hosting.platform")));
 
     var output = Encoding.UTF8.GetBytes("out text");
-    PlatformStream.CreateOutput().Write(output, 0, output.Length);
+    var outputStream = PlatformStream.CreateOutput();
+    outputStream.Write(output, 0, output.Length);
+    var accent = Encoding.UTF8.GetBytes("é");
+    outputStream.Write(accent, 0, 1);
+    outputStream.Write(accent, 1, 1);
     RhinoCode.Platforms.WriteLine("a line");
     var error = Encoding.UTF8.GetBytes("error text");
     PlatformStream.CreateError().Write(error, 0, error.Length);
 
-    Assert.Equal("out texta line" + Environment.NewLine, platform.Output.ToString());
+    Assert.Equal("out textéa line" + Environment.NewLine, platform.Output.ToString());
     Assert.Equal("error text", platform.Errors.ToString());
 
     RhinoCode.RunScript(RunHost.Create("print run text"), new RunContext(defaultOutputStream: true, defaultErrorStream: true));

@@ -85,6 +85,7 @@ public class RunTests
     RhinoCode.RunScript(code, context);
 
     Assert.Equal(42, Assert.IsType<int>(context.Outputs.Get("b")));
+    Assert.Equal(42, context.Outputs["b"]);
   }
 
   // job 17: an explicit policy is the one applied, whatever the set's own policy

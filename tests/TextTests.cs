@@ -78,13 +78,16 @@ public class TextTests
     Assert.True(text.Remove(" line", new TextPosition(2, 4)).Success);
     Assert.Equal("first line\n2nd", (string)text);
 
+    Assert.True(text.Set(new TextPatch(new TextPosition(2, 3), new TextPosition(2, 4), null)).Success);
+    Assert.Equal("first line\n2n", (string)text);
+
     Assert.True(text.Set(new[]
     {
       new TextPatch(new TextPosition(1, 1), new TextPosition(1, 6), "last"),
       new TextPatch(new TextPosition(2, 1), "the "),
     }).Success);
-    Assert.Equal("last line\nthe 2nd", (string)text);
-    Assert.Equal(6, changes);
+    Assert.Equal("last line\nthe 2n", (string)text);
+    Assert.Equal(7, changes);
   }
 
   [Fact]
