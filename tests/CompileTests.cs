@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Rhino.Runtime.Code.Tests.Compiling;
 
-// The caller's part of job 12: the smallest C# language, its runtime (the references a library
+// The caller's part: the smallest C# language, its runtime (the references a library
 // compiles against) and the two library classes it creates.
 sealed class CompileCode : Code
 {

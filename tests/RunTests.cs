@@ -18,7 +18,7 @@ public class RunTests
 
   static string Text(MemoryStream stream) => Encoding.UTF8.GetString(stream.ToArray());
 
-  // job 6: a run compiles, hands inputs to Execute, collects outputs and stream text, times its steps
+  // a run compiles, hands inputs to Execute, collects outputs and stream text, times its steps
   [Fact]
   public void RunScriptRunsCodeWithContext()
   {
@@ -37,7 +37,7 @@ public class RunTests
     Assert.True(context.LastExecuteTimeSpan > TimeSpan.Zero);
   }
 
-  // job 6: an asynchronous run executes on another thread and hands back the code
+  // an asynchronous run executes on another thread and hands back the code
   [Fact]
   public async Task RunScriptAsyncRunsOnAnotherThread()
   {
@@ -49,7 +49,7 @@ public class RunTests
     Assert.NotEqual(thread, code.ExecThreadId);
   }
 
-  // job 6: the async header decides between an asynchronous and a synchronous run
+  // the async header decides between an asynchronous and a synchronous run
   [Fact]
   public async Task RunScriptAsyncMaybeFollowsAsyncHeader()
   {
@@ -67,7 +67,7 @@ public class RunTests
     Assert.Equal(Environment.CurrentManagedThreadId, syncCode.ExecThreadId);
   }
 
-  // job 17: inputs converted by a registered converter and marshalled by the language runtime,
+  // inputs converted by a registered converter and marshalled by the language runtime,
   // outputs marshalled back
   [Fact]
   public void RunConvertsAndMarshalsParams()
@@ -88,7 +88,7 @@ public class RunTests
     Assert.Equal(42, context.Outputs["b"]);
   }
 
-  // job 17: an explicit policy is the one applied, whatever the set's own policy
+  // an explicit policy is the one applied, whatever the set's own policy
   [Fact]
   public void ConvertFollowsPolicyArgument()
   {
@@ -103,7 +103,7 @@ public class RunTests
     Assert.IsType<long>(values.Get("a"));
   }
 
-  // job 18: the inspector sees a run once, before and after, and a failing run's exception
+  // the inspector sees a run once, before and after, and a failing run's exception
   [Fact]
   public void InspectorSeesEachRunOnce()
   {
@@ -126,7 +126,7 @@ public class RunTests
     Assert.False(deniedContext.Outputs.Contains("a"));
   }
 
-  // job 18: the inspector sees the packages a restore asks for, and a package it refuses is not installed
+  // the inspector sees the packages a restore asks for, and a package it refuses is not installed
   [Fact]
   public void InspectorSeesPackageRestore()
   {
@@ -141,7 +141,7 @@ public class RunTests
     Assert.Empty(restored);
   }
 
-  // job 7: a breakpoint pauses on its line, step over / in / out and continue move as NextStep decides,
+  // a breakpoint pauses on its line, step over / in / out and continue move as NextStep decides,
   // watch expressions read the frame's variables
   [Fact]
   public void DebugPausesOnBreakpointAndSteps()
@@ -181,7 +181,7 @@ public class RunTests
     Assert.Equal(DebugControlsState.Disconnected, controls.State);
   }
 
-  // job 7: pause on exception follows the controls' policy
+  // pause on exception follows the controls' policy
   [Theory]
   [InlineData(DebugPauseOnExceptionPolicy.PauseOnAny, true)]
   [InlineData(DebugPauseOnExceptionPolicy.PauseOnUncaught, true)]
@@ -204,7 +204,7 @@ public class RunTests
     }
   }
 
-  // job 7: Stop ends the run with DebugStopException, the lines after the pause never run
+  // Stop ends the run with DebugStopException, the lines after the pause never run
   [Fact]
   public void DebugStopEndsRun()
   {
@@ -239,7 +239,7 @@ public class RunTests
     Assert.Equal(1L, context.Outputs.Get("a"));
   }
 
-  // job 7: a profiled run goes through the code's profiler
+  // a profiled run goes through the code's profiler
   [Fact]
   public void ProfileTracesThroughProfiler()
   {
@@ -349,7 +349,7 @@ public class RunTests
     Assert.Equal("x" + Environment.NewLine + Environment.NewLine, Text(output));
   }
 
-  // job 17: a param's type round-trips through an archive, by primitive name and by assembly
+  // a param's type round-trips through an archive, by primitive name and by assembly
   [Theory]
   [InlineData(typeof(int))]
   [InlineData(typeof(Uri))]

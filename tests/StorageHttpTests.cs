@@ -64,7 +64,7 @@ public sealed class StorageHttpTests : IDisposable
 
   Uri Script(string name) => new Uri(_base + "scripts/" + Guid.NewGuid().ToString("N") + "/" + name);
 
-  // job 10: a script read over http from a loopback server through the registered http site
+  // a script read over http from a loopback server through the registered http site
   [Fact]
   public void ScriptIsReadOverHttp()
   {

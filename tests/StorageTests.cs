@@ -48,7 +48,7 @@ public sealed class StorageTests : IDisposable
 
   static string Text(StorageState state) => state.Data.GetCharacters();
 
-  // job 10: a local file read, written, restored and watched through the registered file site
+  // a local file read, written, restored and watched through the registered file site
   [Fact]
   public void LocalFileLoadsStoresRestoresAndReportsDiskChanges()
   {
@@ -91,7 +91,7 @@ public sealed class StorageTests : IDisposable
 
   static string[] Titles(ILibrary library) => library.GetCodes().Select(c => c.Title).OrderBy(t => t).ToArray();
 
-  // job 10: a local folder opened eagerly as a mutable library that follows the disk
+  // a local folder opened eagerly as a mutable library that follows the disk
   [Fact]
   public void FolderOpensAsMutableLibraryAndFollowsTheDisk()
   {
@@ -121,7 +121,7 @@ public sealed class StorageTests : IDisposable
     library.Events = false;
   }
 
-  // job 10: a local folder opened lazily, expanded and reduced one path at a time
+  // a local folder opened lazily, expanded and reduced one path at a time
   [Fact]
   public void FolderOpensAsFastLibraryThatExpandsAndReduces()
   {
@@ -156,7 +156,7 @@ public sealed class StorageTests : IDisposable
     library.Events = false;
   }
 
-  // job 5: a code stored to a file and loaded back, restored to an earlier state, staged and unstaged
+  // a code stored to a file and loaded back, restored to an earlier state, staged and unstaged
   [Fact]
   public void CodeStoresLoadsRestoresAndStages()
   {
