@@ -143,10 +143,10 @@ namespace Rhino.Runtime.Code
       }
       else
       {
-        Assembly ass = null;
-        try { ass = Assembly.Load(TryGetAssemblyName(reader)); }
-        catch (Exception) { ass = null; }
-        var type = ass?.GetType(name);
+        Assembly assembly = null;
+        try { assembly = Assembly.Load(TryGetAssemblyName(reader)); }
+        catch (Exception) { }
+        var type = assembly?.GetType(name);
         Type = type is null ? typeof(object) : type;
       }
 
