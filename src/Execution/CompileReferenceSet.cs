@@ -48,17 +48,8 @@ public class CompileReferenceSet<TReference> : ConcurrentHashSet<TReference>
     get
     {
       var builder = new StringBuilder();
-      m_lock.EnterReadLock();
-      try
-      {
-        foreach (var item in m_items)
-          builder.Append(item.Signature);
-      }
-      finally
-      {
-        if (m_lock.IsReadLockHeld)
-          m_lock.ExitReadLock();
-      }
+      foreach (var item in this)
+        builder.Append(item.Signature);
       return builder.ToString().ComputeSignature();
     }
   }
