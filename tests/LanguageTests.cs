@@ -134,6 +134,10 @@ public class LanguageTests
 
     Assert.False(RhinoCode.TryCreateCode(text, out _));
 
+    RhinoCode.Languages.WaitLoadComplete(spec, new ProgressStatusResponder());
+    var status = ((ILanguage)loaded).Status;
+    var waiters = Enumerable.Range(0, 2).Select(_ => Task.Factory.StartNew(status.WaitReady, TaskCreationOptions.LongRunning)).ToArray();
+    Assert.True(Task.WaitAll(waiters, TimeSpan.FromSeconds(5)));
     RhinoCode.Languages.WaitStatusComplete(spec);
 
     Assert.True(((ILanguage)loaded).Status.IsComplete);

@@ -17,7 +17,7 @@ namespace Rhino.Runtime.Code.Languages
   {
     protected sealed class LanguageStatus : ProgressStatus<ILanguage>, ILanguageStatus
     {
-      private ManualResetEvent _isReady;
+      private readonly ManualResetEvent _isReady = new ManualResetEvent(false);
       public bool IsWaiting => Progress is IProgressWaitState waitState && waitState.IsWaiting;
       public event LanguageStatusEventHandler StatusChanged;
       public bool WaitReady()
@@ -25,7 +25,6 @@ namespace Rhino.Runtime.Code.Languages
         if (IsComplete)
           return true;
 
-        _isReady = new ManualResetEvent(false);
         _isReady.WaitOne();
         return true;
       }
@@ -34,7 +33,6 @@ namespace Rhino.Runtime.Code.Languages
         if (IsReady)
           return true;
 
-        _isReady = new ManualResetEvent(false);
         await Task.Run(_isReady.WaitOne);
         return true;
       }
@@ -50,11 +48,10 @@ namespace Rhino.Runtime.Code.Languages
 
       protected override void OnStateChanged(ProgressChangedEventArgs args)
       {
-        if (_isReady != null && IsComplete)
-        {
+        if (IsComplete)
           _isReady.Set();
-          _isReady = null;
-        }
+        else
+          _isReady.Reset();
 
         StatusChanged?.Invoke(m_owner, args);
         base.OnStateChanged(args);
