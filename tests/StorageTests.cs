@@ -144,6 +144,9 @@ public sealed class StorageTests : IDisposable
     library.Reduce(sub);
     Assert.Equal(new[] { "a.txt" }, Titles(library));
 
+    var archive = new Dictionary<string, object>();
+    library.Write(Archive.Writer(archive));
+    library.Read(Archive.Reader(archive));
     var changes = 0;
     library.Changed += _ => Interlocked.Increment(ref changes);
     library.Events = true;

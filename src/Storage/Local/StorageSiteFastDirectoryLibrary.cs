@@ -232,6 +232,7 @@ namespace Rhino.Runtime.Code.Storage.Local
     {
       base.Read(reader);
       _watcher = new FastDirectoryWatcher(Base);
+      _watcher.Changed += OnContainerChanged;
     }
   }
 }
