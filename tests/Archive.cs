@@ -37,15 +37,13 @@ class Archive : DispatchProxy
   {
     var name = method.Name;
     var type = method.IsGenericMethod ? method.GetGenericArguments()[0] : null;
-    var key = args.Length > 0 ? args[0] as string : null;
-    if (key is null)
-      throw new NotSupportedException(name);
+    var key = method.GetParameters().FirstOrDefault()?.Name == "name" ? (string)args[0] : "";
 
     if (name.StartsWith("Write"))
     {
-      _values[key] = name == "Write" ? Write(type, args[1])
-                   : name == "WriteArray" && type != null ? ((IEnumerable)args[1]).Cast<object>().Select(v => Write(type, v)).ToList()
-                   : args[1];
+      _values[key] = name == "Write" ? Write(type, args[^1])
+                   : name == "WriteArray" && type != null ? ((IEnumerable)args[^1]).Cast<object>().Select(v => Write(type, v)).ToList()
+                   : args[^1];
       return null;
     }
 

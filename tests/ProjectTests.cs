@@ -2,6 +2,7 @@ using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Platform;
 using Rhino.Runtime.Code.Projects;
+using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;
 using Rhino.Runtime.Code.Storage.Local;
 using Xunit;
@@ -207,5 +208,11 @@ public class ProjectTests : IDisposable
     Assert.False(target.Host.Matches(new PlatformHost("TestHost", new HostVersion(7, 9))));
     Assert.False(target.Host.Matches(new PlatformHost("OtherHost", new HostVersion(8, 1))));
     Assert.True(HostSpec.Any.Matches(new PlatformHost("OtherHost")));
+
+    var archive = new Dictionary<string, object>();
+    DataSerializerAttribute.Write(Archive.Writer(archive), target);
+    var read = DataSerializerAttribute.Read<ProjectBuildTarget>(Archive.Reader(archive), typeof(ProjectBuildTarget));
+    Assert.Equal(target, read);
+    Assert.Equal(target.Title, read.Title);
   }
 }

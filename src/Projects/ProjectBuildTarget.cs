@@ -116,6 +116,9 @@ namespace Rhino.Runtime.Code.Projects
         Host = hostSpec;
       else
         Host = reader.Read<HostSpec>("host");
+      var defaults = new ProjectBuildTarget(Host.Name, Host.Version, Host.OS, Host.Architecture);
+      Title = defaults.Title;
+      Slug = defaults.Slug;
       if (reader.TryReadString("title", out var title))
       {
         _overridesTitle = true;
