@@ -116,7 +116,7 @@ namespace Rhino.Runtime.Code.Storage
           Data = new StorageData(File.ReadAllBytes(Uri));
           _curState = new StorageState(Data.Signature);
         }
-        catch when (tryno <= tries)
+        catch when (tryno < tries)
         {
           Thread.Sleep(attemptDelay);
           continue;
