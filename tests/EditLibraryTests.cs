@@ -84,6 +84,7 @@ public class EditLibraryTests
     var widget = Child(shapes, "Widget");
     library.Expand(widget, methodsOnly);
     Assert.Equal(new[] { "Methods" }, Titles(widget.Paths));
+    Assert.False(methodsOnly.Matches((ILibraryPath)shapes));
 
     // by term and kind from the root: only the branches leading to a match are kept
     library.Expand(root, new EditorLibraryFilter("Move", EditorLibraryKind.Method));

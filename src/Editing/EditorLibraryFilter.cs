@@ -118,7 +118,7 @@ public class EditorLibraryFilter : LibraryFilter, IEquatable<EditorLibraryFilter
   public override bool Matches(ILibraryPath path)
   {
     if (path is EditorLibraryPath epath)
-      return base.Matches(epath);
+      return MatchesKind(epath.Kind) && base.Matches(epath);
     else
       return base.Matches(path);
   }
