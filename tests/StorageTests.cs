@@ -59,6 +59,9 @@ public sealed class StorageTests : IDisposable
     Assert.IsType<FileStorage>(storage);
     var first = storage.Load();
     Assert.Equal("first", Text(first));
+    var bom = new StorageCharData(new Uri(WriteFile("bom.txt", "\uFEFFhéllo")).GetStorage().Load().Data);
+    Assert.Equal("héllo", bom.Characters);
+    Assert.Equal("héllo", bom.Encoding.GetString(bom.Bytes, 3, bom.Bytes.Length - 3));
     storage.Store(new StorageCharData("second"));
     Assert.Equal("second", File.ReadAllText(path));
     Assert.Equal(2, storage.States.Count());

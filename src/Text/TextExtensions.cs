@@ -8,7 +8,7 @@ namespace Rhino.Runtime.Code.Text
 {
   public static class TextExtensions
   {
-    public class UTF7BOMEncoding : UnicodeEncoding
+    public class UTF7BOMEncoding : UTF7Encoding
     {
       public static byte[] BOM { get; } = new byte[] { 43, 47, 118 };
 
@@ -28,8 +28,9 @@ namespace Rhino.Runtime.Code.Text
         return Encoding.UTF7.GetBytes(s).PrefixBOM(BOM);
       }
     }
-    public class UTF8BOMEncoding : UnicodeEncoding
+    public class UTF8BOMEncoding : UTF8Encoding
     {
+      public UTF8BOMEncoding() : base(true) { }
       public static byte[] BOM { get; } = new byte[] { 239, 187, 191 };
 
       public static bool MatchesMark(byte[] bytes)
@@ -69,6 +70,7 @@ namespace Rhino.Runtime.Code.Text
     }
     public class UTF16BEBOMEncoding : UnicodeEncoding
     {
+      public UTF16BEBOMEncoding() : base(true, true) { }
       public static byte[] BOM { get; } = new byte[] { 254, 255 };
 
       public static bool MatchesMark(byte[] bytes)
