@@ -4,8 +4,8 @@ using Rhino.Runtime.Code.Serialization;
 
 namespace Rhino.Runtime.Code.Tests;
 
-// The caller's archive reader and writer: named values in nested dictionaries, enough for the
-// members the library's serializers call.
+// The caller's archive reader and writer: named values (an unnamed one under "") in nested
+// dictionaries, enough for the members the library's serializers call.
 class Archive : DispatchProxy
 {
   Dictionary<string, object> _values = new();
